@@ -1,0 +1,41 @@
+using Zalvetia.Gui.Domain;
+using Zalvetia.Gui.helper;
+using System.Windows;
+
+namespace Zalvetia.Gui.views
+{
+    /// <summary>
+    /// Interaction logic for DialogMessageBox.xaml
+    /// </summary>
+    public partial class DialogMessageBox : Window
+    {
+        public string Msg { get; set; }
+        public DialogMessageBox()
+        {
+            InitializeComponent();
+            this.Msg = "456";
+            this.DataContext = this;
+        }
+        private void btnOK_Click(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+            e.Handled = true;
+        }
+        private void btnCancel_Click(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+            e.Handled = true;
+        }
+        public static string Prompt()
+        {
+            string msg = "";
+            Application.Current.Dispatcher.Invoke(() =>
+            {
+                var window = new DialogMessageBox();
+                window.ShowDialog();
+                msg = window.Msg;
+            });
+            return msg;
+        }
+    }
+}
