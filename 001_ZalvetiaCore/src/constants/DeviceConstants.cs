@@ -10,6 +10,12 @@ namespace Zalvetia.Core.constants
         /// </summary>
         public const int DefaultId = -1;
         /// <summary>
+        /// 设备TCP端口: the port every device listens on; the ZALVETIA_DEVICE_PORT environment
+        /// variable overrides the default.
+        /// </summary>
+        public static readonly int DevicePort =
+            int.TryParse(Environment.GetEnvironmentVariable("ZALVETIA_DEVICE_PORT"), out var port) ? port : 8899;
+        /// <summary>
         /// 默认master
         /// </summary>
         public const int DefaultMaster = -1;
