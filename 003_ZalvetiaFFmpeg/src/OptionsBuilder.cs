@@ -30,7 +30,7 @@ namespace Zalvetia.FFmpeg
             // and ratio always map to the same folder. With "clip.mp4" from GetVideoName, device
             // "IphoneX" and ratio 1, the result is video/transcode/IphoneX_clip_1_video/video.mp4.
             options.uuid = "video";
-            options.videoName = Common.Utils.GetVideoName(fileName);
+            options.videoName = Cs.Common.Utils.GetVideoName(fileName);
             options.baseDire = TranscodeVideoSaveDir(options.videoNameWithoutSuffix, deviceType, videoRatio, options.uuid);
             options.relativeDir = TranscodeVideoRelativeDir(options.videoNameWithoutSuffix, deviceType, videoRatio, options.uuid);
             options.targetPath = TranscodeTargetPath(options.baseDire, options.uuid);
@@ -48,7 +48,7 @@ namespace Zalvetia.FFmpeg
             options.matrixW = matrixW;
             options.matrixH = matrixH;
             options.srcPath = srcPath;
-            options.videoName = Common.Utils.GetVideoName(fileName);
+            options.videoName = Cs.Common.Utils.GetVideoName(fileName);
             options.relativeDir = MatrixVideoRelativeDir(options.videoNameWithoutSuffix, matrixW, matrixH, deviceType, videoRatio);
             options.baseDire = MatrixVideoSaveDir(options.videoNameWithoutSuffix, matrixW, matrixH, deviceType, videoRatio);
             // Unlike the transcode layout, files here take the video name, e.g.
