@@ -1,6 +1,8 @@
 // Stand-in for a round LED display device, which is hardware that can't be had here. It is no
 // firmware rebuild: it listens on the device TCP port at the address it is given, keeps its own
-// state and answers each order the program sends from that state, in F1F2F3 … F4F5F6 frames.
+// state and answers each order the program sends from that state, in F1F2F3 … F4F5F6 frames. It
+// answers a UDP scan on the discovery port with its number and matrix fields, and on a 0x17
+// download order fetches the URL with HTTP GET and reports progress in 0x19 frames.
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -36,8 +38,13 @@ public class StubDevice : IDisposable
     public int BluetoothScan = -1;
     public string ArmVersion = "P65_1_4_5";
     public readonly List<byte> Orders = new List<byte>();
+    // the last download: the bytes fetched and the size and song the order named
+    public byte[]? Downloaded;
+    public long DownloadSize;
+    public string DownloadSong = "";
 
     private readonly TcpListener listener;
+    private readonly UdpClient discovery;
     private readonly List<Socket> clients = new List<Socket>();
 
     public StubDevice(string deviceNo, string ip, int port, int typeIndex)
@@ -48,12 +55,50 @@ public class StubDevice : IDisposable
         TypeIndex = typeIndex;
         listener = new TcpListener(Address, port);
         listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+        discovery = new UdpClient(new IPEndPoint(Address, DiscoveryPort));
+    }
+
+    public static int DiscoveryPort =>
+        int.TryParse(Environment.GetEnvironmentVariable("ZALVETIA_DISCOVERY_PORT"), out var port) ? port : 8896;
+
+    /// <summary>
+    /// Asks the program at pcPort, as a casting device does, for the address of its server.
+    /// </summary>
+    public string AskServerIp(int pcPort)
+    {
+        using var asker = new UdpClient(new IPEndPoint(Address, 0)) { Client = { ReceiveTimeout = 10000 } };
+        var ask = Encoding.UTF8.GetBytes("{\"cmd\":\"serverIp\"}");
+        asker.Send(ask, ask.Length, new IPEndPoint(IPAddress.Loopback, pcPort));
+        var from = new IPEndPoint(IPAddress.Any, 0);
+        return S(JObject.Parse(Encoding.UTF8.GetString(asker.Receive(ref from)))["ip"]);
+    }
+
+    private void Discover()
+    {
+        try
+        {
+            while (true)
+            {
+                var from = new IPEndPoint(IPAddress.Any, 0);
+                var text = Encoding.UTF8.GetString(discovery.Receive(ref from));
+                if (!text.Contains("\"scan\"")) continue;
+                var answer = Encoding.UTF8.GetBytes(new JObject
+                {
+                    ["deviceNo"] = DeviceNo, ["id"] = 1, ["master"] = Master, ["wired"] = Wired, ["syncId"] = SyncId, ["mode"] = Mode,
+                    ["positionW"] = PositionW, ["positionH"] = PositionH, ["gw"] = Gw, ["gh"] = Gh, ["isSingleDevice"] = true
+                }.ToString());
+                discovery.Send(answer, answer.Length, from);
+            }
+        }
+        catch (SocketException) { }
+        catch (ObjectDisposedException) { }
     }
 
     public StubDevice Start()
     {
         listener.Start();
         new Thread(Accept) { IsBackground = true }.Start();
+        new Thread(Discover) { IsBackground = true }.Start();
         return this;
     }
 
@@ -72,6 +117,7 @@ public class StubDevice : IDisposable
     public virtual void Dispose()
     {
         listener.Stop();
+        discovery.Close();
         DropLinks();
     }
 
@@ -86,8 +132,7 @@ public class StubDevice : IDisposable
                 new Thread(() => Serve(client)) { IsBackground = true }.Start();
             }
         }
-        catch (SocketException) { }
-        catch (ObjectDisposedException) { }
+        catch (Exception) { }
     }
 
     private void Serve(Socket client)
@@ -112,6 +157,7 @@ public class StubDevice : IDisposable
                     lock (this)
                     {
                         Orders.Add(frame[3]);
+                        if (frame[3] == 0x17) Download(client, frame);
                         foreach (var reply in Answer(frame))
                         {
                             client.Send(reply);
@@ -161,6 +207,39 @@ public class StubDevice : IDisposable
     {
         var bytes = (prefix ?? new byte[0]).Concat(Encoding.UTF8.GetBytes(text)).ToArray();
         return Frame(order, new[] { (byte)(bytes.Length >> 8), (byte)bytes.Length }.Concat(bytes).ToArray(), unsummed);
+    }
+
+    /// <summary>
+    /// 0x17 carries {url}{size:XXXX,name:"zip",time:TTTT,…,"song":"name"} after its length and 06,
+    /// where XXXX and TTTT are four big-endian bytes. The file is fetched in the background.
+    /// </summary>
+    private void Download(Socket client, byte[] frame)
+    {
+        var payload = frame.Skip(7).Take(frame.Length - 11).ToArray();
+        string text = Encoding.Latin1.GetString(payload);
+        string url = text.Substring(1, text.IndexOf('}') - 1);
+        int at = text.IndexOf("size:") + 5;
+        DownloadSize = payload.Skip(at).Take(4).Aggregate(0L, (value, b) => value * 256 + b);
+        int songAt = text.IndexOf("\"song\":\"") + 8;
+        DownloadSong = Encoding.UTF8.GetString(payload, songAt, text.IndexOf('"', songAt) - songAt);
+        int time = (int)payload.Skip(text.IndexOf("time:") + 5).Take(4).Aggregate(0L, (value, b) => value * 256 + b);
+        Task.Run(async () =>
+        {
+            void Progress(int perc)
+            {
+                lock (this) client.Send(Text1(0x19, $"{{\"perc\":\"{perc}\"}}"));
+            }
+            using var http = new HttpClient();
+            Progress(0);
+            var bytes = await http.GetByteArrayAsync(url);
+            Progress(50);
+            lock (this)
+            {
+                Downloaded = bytes;
+                if (bytes.Length == DownloadSize) PlayList.Add(new Song { name = DownloadSong, size = time });
+            }
+            Progress(bytes.Length == DownloadSize ? 100 : 101);
+        });
     }
 
     private static string S(JToken? t) => t?.ToString() ?? "";
