@@ -9,8 +9,6 @@ namespace Zalvetia.Core.services
         PlayListChange,
         // 0x0C settings reply
         SettingChange,
-        // the playlist is to be cleared; nothing raises it yet
-        ClearList,
         // 0x23 motor speed reply
         Speed,
         // 0x3E colour tone reply

@@ -50,7 +50,7 @@ namespace Zalvetia.Gui.Domain
 
         private object _lock = new object();
 
-        public DeviceUploadModel(Device device, DeviceUploadProgressEvent deviceUploadProgressEvent, UploadModel uploadModel, CountdownLatch countdownLatch)
+        public DeviceUploadModel(Device device, DeviceUploadProgressEvent deviceUploadProgressEvent, UploadModel uploadModel, CountdownLatch countdownLatch = null)
         {
             this.Device = device;
             this.DeviceUploadProgressEvent = deviceUploadProgressEvent;

@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using Zalvetia.Gui.db;
 
@@ -327,7 +328,7 @@ internal class PageCropViewModel : INotifyPropertyChanged
     /// <summary>
     /// Protected so the online subclass can raise notices for its own properties.
     /// </summary>
-    protected void OnPropertyChanged(string propertyName)
+    protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
     {
         // The null-conditional call means raising with no subscribers does nothing.
         PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));

@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace Zalvetia.Gui.views
 {
@@ -10,6 +11,17 @@ namespace Zalvetia.Gui.views
         public CustomDataGrid()
         {
             this.PreviewMouseWheel += OnPreviewMouseWheel;
+        }
+
+        // 滚轮每格滚动一行
+        private void OnPreviewMouseWheel(object sender, MouseWheelEventArgs e)
+        {
+            ScrollViewer scrollViewer = FindVisualChild<ScrollViewer>(this);
+            if (e.Delta > 0)
+                scrollViewer?.LineUp();
+            else
+                scrollViewer?.LineDown();
+            e.Handled = true;
         }
 
         // 查找内部指定类型的可视子元素

@@ -4,7 +4,6 @@ using Zalvetia.Core.connectivity;
 using Zalvetia.Core.service;
 using Zalvetia.Core.services;
 using Zalvetia.FFmpeg;
-using Zalvetia.Gui.Controls;
 using Zalvetia.Gui.db;
 using Zalvetia.Gui.Domain;
 using Zalvetia.Gui.Event;
@@ -566,10 +565,10 @@ namespace Zalvetia.Gui.views
                     UpdateCropLog(cropMessage.Progress, position, CropSuccessMsg, VideoStateEnum.Success);
                 }
             }
-            else if (cropMessage.State == VideoStateEnum.Failure)
+            else if (cropMessage.State == VideoStateEnum.Fail)
             {
                 // A null progress leaves the bar at its last value.
-                UpdateCropLog(null, "", CropFailMsg, VideoStateEnum.Failure);
+                UpdateCropLog(null, "", CropFailMsg, VideoStateEnum.Fail);
             }
         }
 

@@ -3,14 +3,14 @@ using Zalvetia.Core.connectivity;
 using Zalvetia.Core.entity;
 using Zalvetia.Core.service;
 using Zalvetia.Core.services;
-using Zalvetia.Common;
+using Cs.Common;
 using Zalvetia.FFmpeg;
 using Zalvetia.FFmpeg.callback;
 using Zalvetia.Gui.db;
 using Zalvetia.Gui.Domain;
 using Zalvetia.Gui.Event;
 using Zalvetia.Gui.helper;
-using Zalvetia.Http;
+using Cs.Http;
 using MaterialDesignThemes.Wpf;
 using Microsoft.Extensions.Logging;
 using System;
@@ -1035,10 +1035,10 @@ public partial class PageCropOnline : Page
         {
             case VideoStateEnum.Prepare:
                 break;
-            case VideoStateEnum.CropRunning:
+            case VideoStateEnum.Transcoding:
                 UpDateLog(cropMessage.Progress, TRANSCODING_MSG);
                 break;
-            case VideoStateEnum.CropFinish:
+            case VideoStateEnum.Cropping:
                 UpDateLog(cropMessage.Progress, $"{cropMessage.H}-{cropMessage.W} {CROPING_MSG}");
                 if (cropMessage.CropResult == VideoStateEnum.Success)
                 {
@@ -1572,7 +1572,7 @@ public partial class PageCropOnline : Page
             case VideoStateEnum.Prepare:
                 UpDateLog(0, $"{viewModel.CloneFileName} {TRANSCODING_MSG}");
                 break;
-            case VideoStateEnum.Running:
+            case VideoStateEnum.InProgress:
                 UpDateLog(progress, $"{viewModel.CloneFileName} {TRANSCODING_MSG}");
                 break;
             case VideoStateEnum.Success:

@@ -186,34 +186,34 @@ namespace Zalvetia.Gui.views
                 switch (code)
                 {
 
-                    case DeviceMsgCode.PLAYLIST:
+                    case DeviceMsgCode.PlayListChange:
                         {
                             SetPlayList();
                         }
                         break;
-                    case DeviceMsgCode.SETTING:
+                    case DeviceMsgCode.SettingChange:
                         {
                             SetSetting();
                         }
                         break;
-                    case DeviceMsgCode.CLEAR_LIST:
+                    case DeviceMsgCode.CurrentPlaySong:
                         {
                             SetPlayList();
                         }
                         break;
-                    case DeviceMsgCode.DEVICE_SPEED:
+                    case DeviceMsgCode.Speed:
                         {
                             SetSpeed();
                         }
                         break;
-                    case DeviceMsgCode.DEVICE_COLOR:
+                    case DeviceMsgCode.Color:
                         {
                             SetColor();
 
                         }
                         break;
                     // Going offline clears the panel and the list but keeps the device selected.
-                    case DeviceMsgCode.DEVICE_OFFLINE:
+                    case DeviceMsgCode.DeviceOffline:
                         {
                             viewModel.ClearData();
                             viewModel.ClearPlayList();

@@ -1,5 +1,5 @@
 using Castle.Core.Internal;
-using Zalvetia.Common;
+using Cs.Common;
 using Zalvetia.Core.connectivity;
 using Zalvetia.Core.constants;
 using Zalvetia.Core.service;
@@ -9,7 +9,6 @@ using Zalvetia.Gui.db;
 using Zalvetia.Gui.Domain;
 using Zalvetia.Gui.Event;
 using Zalvetia.Gui.helper;
-using Zalvetia.Gui.utils;
 using MaterialDesignThemes.Wpf;
 using System;
 using System.Collections.Generic;
@@ -972,10 +971,10 @@ namespace Zalvetia.Gui.views
             {
                 // A fresh connection prompts a position query, whose answer comes back as
                 // MATRIX_POSITION.
-                case DeviceMsgCode.REAL_TIME_SOCKET:
+                case DeviceMsgCode.SetMatixPosition:
                     device.cmdHelper.getMatrixPosition();
                     break;
-                case DeviceMsgCode.MATRIX_POSITION:
+                case DeviceMsgCode.GetMatrixPosition:
                     // Matched by DeviceNo, so reports from devices in no cell are ignored.
                     var settingDevice = viewModel.MatrixDeviceList.FirstOrDefault(deviceModel => deviceModel.DeviceNo == device.DeviceNo);
                     if (settingDevice != null)

@@ -7,6 +7,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Zalvetia.Core.entity;
 using Zalvetia.Gui.db;
+using Zalvetia.Gui.helper;
 
 namespace Zalvetia.Gui.views
 {
@@ -314,7 +315,7 @@ namespace Zalvetia.Gui.views
         void ScrollLine(Boolean IsDown)
         {
             // This returns null until the grid's template is applied, and then nothing scrolls.
-            var scrollViewer = FindVisualChild<ScrollViewer>(dataGrid);
+            var scrollViewer = CsVisualTreeHelper.FindVisualChild<ScrollViewer>(dataGrid);
             if (scrollViewer != null)
             {
                 if (IsDown)
@@ -354,44 +355,6 @@ namespace Zalvetia.Gui.views
             }
             else
                 return null;
-        }
-
-
-        /// <summary>
-        /// Unlike FindVisualChild, this checks obj itself before walking up to its parents.
-        /// </summary>
-        public static T FindVisualParent<T>(DependencyObject obj) where T : DependencyObject
-        {
-            while (obj != null)
-            {
-                if (obj is T)
-                    return obj as T;
-
-                obj = VisualTreeHelper.GetParent(obj);
-            }
-            return null;
-        }
-
-  
-        /// <summary>
-        /// The search is depth first and returns the first match in child order. Only descendants
-        /// are checked, never obj itself.
-        /// </summary>
-        public static T FindVisualChild<T>(DependencyObject obj) where T : DependencyObject
-        {
-            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(obj); i++)
-            {
-                var child = VisualTreeHelper.GetChild(obj, i);
-                if (child != null && child is T)
-                    return (T)child;
-                else
-                {
-                    T childOfchild = FindVisualChild<T>(child);
-                    if (childOfchild != null)
-                        return childOfchild;
-                }
-            }
-            return null;
         }
 
 

@@ -19,6 +19,7 @@ using Zalvetia.Gui.resources;
 using Cs.Http;
 using MaterialDesignThemes.Wpf;
 using Microsoft.Extensions.Logging;
+using ResourceKey = Zalvetia.Gui.resources.ResourceKey;
 
 namespace Zalvetia.Gui.views
 {

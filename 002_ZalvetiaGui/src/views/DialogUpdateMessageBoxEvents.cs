@@ -1,0 +1,6 @@
+namespace Zalvetia.Gui.views
+{
+    public delegate void OnOkButtongClick(Dictionary<string, string> updateInfo);
+
+    public delegate void OnCancelButtongClick();
+}
