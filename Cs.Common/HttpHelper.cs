@@ -36,8 +36,18 @@ namespace Cs.Http
                     return Task.CompletedTask;
                 }
                 Stop();
-                listener = new TcpListener(address, Port);
-                listener.Start();
+                try
+                {
+                    listener = new TcpListener(address, Port);
+                    listener.Start();
+                }
+                catch (SocketException e)
+                {
+                    // the address or port can't be had now; the next network change tries again
+                    LogHelper.WriteLog(e);
+                    listener = null;
+                    return Task.CompletedTask;
+                }
                 (boundAddress, boundAdapter) = (address, adapter);
                 var current = listener;
                 return Task.Run(() => Accept(current));

@@ -336,6 +336,8 @@ namespace Zalvetia.Gui
         {
             this.InitLanguage(); //初始化语言
             this.CheckUpdate(); //检查更新
+            //首页 (PageIndex reads resources when it is built, so it comes after the language)
+            MainFrame.Navigate(new PageIndex());
         }
 
         private void CheckUpdate()

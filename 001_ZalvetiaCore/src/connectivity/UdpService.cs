@@ -46,7 +46,15 @@ namespace Zalvetia.Core.connectivity
                 interfaceType = type;
                 if (client == null)
                 {
-                    client = new UdpClient(new IPEndPoint(IPAddress.Any, Setting("ZALVETIA_UDP_PORT", 8897))) { EnableBroadcast = true };
+                    try
+                    {
+                        client = new UdpClient(new IPEndPoint(IPAddress.Any, Setting("ZALVETIA_UDP_PORT", 8897))) { EnableBroadcast = true };
+                    }
+                    catch (SocketException e)
+                    {
+                        LogHelper.WriteLog(e);
+                        return Task.CompletedTask;
+                    }
                     new Thread(Receive) { IsBackground = true, Name = "udp" }.Start();
                 }
             }

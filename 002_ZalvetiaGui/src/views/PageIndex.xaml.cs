@@ -89,14 +89,12 @@ namespace Zalvetia.Gui.views
 
 
     /// <summary>
-    /// init runs first so DataContext and the event subscriptions exist before the XAML bindings
-    /// are built.
+    /// init runs first so DataContext exists before the XAML bindings are built.
     /// </summary>
     public PageIndex()
     {
         init();
         InitializeComponent();
-            NavigationEvent.PostNavigation("string_pageIndex");
             _appConfig = new CacheAppConfig();
             // The wireless type list is read once and used for all later checks.
             supportWirelessDeviceType = _appConfig.GetSupportWirelessDeviceType();
@@ -116,19 +114,20 @@ namespace Zalvetia.Gui.views
 
             //默认进度条
             viewModel.AnglePictureDownloadProgressColor =(SolidColorBrush) ResourceHelper.FindResource("color_brush_progress_ok");
-            
-            // 设备扫描监听事件
-            EventsService.OnDeviceScan += OnDeviceScanListen;
-            // 刷新设备监听事件
-            EventsService.OnDeviceRefresh += OnDeviceRefreshListen;
         }
 
       
 
 
-        //添加事件处理，只在页面第一次呗点击的时候执行
+        //添加事件处理，页面每次显示（包括返回）时执行
         private void OnPageLoaded(object sender, RoutedEventArgs e)
         {
+            NavigationEvent.PostNavigation("string_pageIndex");
+            // 设备扫描监听事件
+            EventsService.OnDeviceScan += OnDeviceScanListen;
+            // 刷新设备监听事件
+            EventsService.OnDeviceRefresh += OnDeviceRefreshListen;
+
             // Clearing an existing selection raises MatrixSelectionChanged, which clears the
             // stored matrix id and starts its own scan.
             this.MatrixComboBox.SelectedIndex = -1;

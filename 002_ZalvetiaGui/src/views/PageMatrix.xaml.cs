@@ -395,7 +395,7 @@ namespace Zalvetia.Gui.views
                             var currentDevice = matrixDevices?.FirstOrDefault(d => d.PositionH == h && d.PositionW == w);
                             if(currentDevice != null)
                             {
-                                currentDevice.Index = index++;
+                                currentDevice.Index = index;
                             }
                             index++;
                         }
