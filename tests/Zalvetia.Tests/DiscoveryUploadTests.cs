@@ -28,7 +28,11 @@ public class DiscoveryUploadTests : IDisposable
     public void Dispose()
     {
         stub.Dispose();
-        pool.FindDevice(stub.DeviceNo)?.Let(pool.remove);
+        var device = pool.FindDevice(stub.DeviceNo);
+        if (device != null)
+        {
+            pool.remove(device);
+        }
     }
 
     [Fact]
@@ -102,9 +106,4 @@ public class DiscoveryUploadTests : IDisposable
         Assert.False(device.IsUploading);
         HttpServerLog.clearState();
     }
-}
-
-static class Extensions
-{
-    public static void Let<T>(this T value, Action<T> action) => action(value);
 }
