@@ -12,8 +12,7 @@ namespace Cs.Http
     /// </summary>
     public static class HttpHelper
     {
-        private static readonly int Port =
-            int.TryParse(Environment.GetEnvironmentVariable("ZALVETIA_HTTP_PORT"), out var port) ? port : 8090;
+        private static readonly int Port = NetWorkHelper.PortSetting("ZALVETIA_HTTP_PORT", 8090);
 
         private static readonly object gate = new object();
         private static NetworkInterfaceType interfaceType = NetworkInterfaceType.Wireless80211;

@@ -12,6 +12,14 @@ namespace Cs.Common
         }
 
         /// <summary>
+        /// A port from the environment setting of that name, else the default.
+        /// </summary>
+        public static int PortSetting(string name, int value)
+        {
+            return int.TryParse(Environment.GetEnvironmentVariable(name), out var port) ? port : value;
+        }
+
+        /// <summary>
         /// The address the devices reach this computer at, with its adapter: the
         /// ZALVETIA_HOST_ADDRESS setting where it is set, else the IPv4 address of an up adapter of
         /// the type, else of any up adapter but loopback, else loopback.

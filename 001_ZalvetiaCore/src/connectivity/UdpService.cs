@@ -34,11 +34,6 @@ namespace Zalvetia.Core.connectivity
             return instance;
         }
 
-        private static int Setting(string name, int value)
-        {
-            return int.TryParse(Environment.GetEnvironmentVariable(name), out var set) ? set : value;
-        }
-
         public Task startServiceAsync(NetworkInterfaceType type)
         {
             lock (this)
@@ -48,7 +43,7 @@ namespace Zalvetia.Core.connectivity
                 {
                     try
                     {
-                        client = new UdpClient(new IPEndPoint(IPAddress.Any, Setting("ZALVETIA_UDP_PORT", 8897))) { EnableBroadcast = true };
+                        client = new UdpClient(new IPEndPoint(IPAddress.Any, NetWorkHelper.PortSetting("ZALVETIA_UDP_PORT", 8897))) { EnableBroadcast = true };
                     }
                     catch (SocketException e)
                     {
@@ -70,7 +65,7 @@ namespace Zalvetia.Core.connectivity
             {
                 try
                 {
-                    client?.Send(scan, scan.Length, new IPEndPoint(IPAddress.Parse(address), Setting("ZALVETIA_DISCOVERY_PORT", 8896)));
+                    client?.Send(scan, scan.Length, new IPEndPoint(IPAddress.Parse(address), NetWorkHelper.PortSetting("ZALVETIA_DISCOVERY_PORT", 8896)));
                 }
                 catch (Exception e)
                 {

@@ -13,8 +13,7 @@ namespace Zalvetia.Core.constants
         /// 设备TCP端口: the port every device listens on; the ZALVETIA_DEVICE_PORT environment
         /// variable overrides the default.
         /// </summary>
-        public static readonly int DevicePort =
-            int.TryParse(Environment.GetEnvironmentVariable("ZALVETIA_DEVICE_PORT"), out var port) ? port : 8899;
+        public static readonly int DevicePort = Cs.Common.NetWorkHelper.PortSetting("ZALVETIA_DEVICE_PORT", 8899);
         /// <summary>
         /// 默认master
         /// </summary>
