@@ -26,8 +26,8 @@ namespace Zalvetia.Gui
         public static readonly int VERSION_CODE = 103;
         /** 参考引用build */
         public static readonly string VERSION_NAME = "1.0.3";
-        /** 更新url */
-        public static readonly string UPDATE_URL = "http://down.updates.example/update.json";
+        /** 更新url: the ZALVETIA_UPDATE_URL setting, else this default */
+        public static readonly string UPDATE_URL = Environment.GetEnvironmentVariable("ZALVETIA_UPDATE_URL") ?? "http://down.updates.example/update.json";
         static BuildConfig()
         {
         }

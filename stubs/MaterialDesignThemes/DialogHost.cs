@@ -101,7 +101,7 @@ namespace MaterialDesignThemes.Wpf
 
     public enum PackIconKind
     {
-        ArrowDown, ArrowLeft, ArrowRight, ArrowUp, Autorenew, Cancel, Close, ContentCut, Delete, Eye, EyeOff, FolderOpen,
+        ArrowDown, ArrowLeft, ArrowRight, ArrowUp, Autorenew, Brightness6, Cancel, Close, ContentCut, Delete, Eye, EyeOff, FolderOpen,
         ImageArea, ImageFilterCenterFocus, Lightbulb, LinkVariant, Minus, Palette, PaletteOutline, Pause, Pencil, Play, Plus,
         Power, Refresh, Repeat, RotateRight, SkipNext, SkipPrevious, SortNumericAscending, Speedometer, SpeedometerSlow, Sync,
         Tune, Upload, ViewGrid, VolumeHigh

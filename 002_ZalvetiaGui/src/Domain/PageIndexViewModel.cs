@@ -61,10 +61,16 @@ public class PageIndexViewModel : ViewModelBase
     /// </summary>
     public int SliderTimeOutTime { get; set; } = 5000;
 
+    /// <summary>
+    /// Updates the list in place, so a selected device still given stays selected.
+    /// </summary>
     public void UpdateDevices(IList<Device> devices)
     {
-        Devices.Clear();
-        foreach (var device in devices)
+        foreach (var gone in Devices.Except(devices).ToList())
+        {
+            Devices.Remove(gone);
+        }
+        foreach (var device in devices.Except(Devices).ToList())
         {
             Devices.Add(device);
         }
