@@ -69,6 +69,35 @@ public class DiscoveryUploadTests : IDisposable
     }
 
     [Fact]
+    public void DeviceBackSoonAfterRefreshIsStartedAgain()
+    {
+        UdpService.getInstance().startServiceAsync(NetworkInterfaceType.Wireless80211);
+        Until(() => pool.FindDevice(stub.DeviceNo)?.IsOnline == true);
+        stub.DropLinks();
+        Until(() => pool.FindDevice(stub.DeviceNo)?.IsOnline == false);
+        pool.Refresh();
+        Assert.Null(pool.FindDevice(stub.DeviceNo));
+        UdpService.getInstance().scanDevices();
+        Until(() => pool.FindDevice(stub.DeviceNo)?.IsOnline == true);
+    }
+
+    [Fact]
+    public void RefreshWithNoAnswerEmptiesPoolAndRaisesScan()
+    {
+        bool emptied = false;
+        Action scanned = () => emptied |= pool.getDevices().Count == 0;
+        UdpService.getInstance().startServiceAsync(NetworkInterfaceType.Wireless80211);
+        Until(() => pool.FindDevice(stub.DeviceNo)?.IsOnline == true);
+        EventsService.OnDeviceScan += scanned;
+        stub.Dispose();
+        Until(() => pool.FindDevice(stub.DeviceNo)?.IsOnline == false);
+        pool.Refresh();
+        Assert.Empty(pool.getDevices());
+        Until(() => emptied);
+        EventsService.OnDeviceScan -= scanned;
+    }
+
+    [Fact]
     public void DeviceLearnsServerAddress()
     {
         UdpService.getInstance().startServiceAsync(NetworkInterfaceType.Wireless80211);

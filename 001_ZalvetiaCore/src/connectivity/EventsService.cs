@@ -7,7 +7,7 @@ namespace Zalvetia.Core.connectivity
     public static class EventsService
     {
         /// <summary>
-        /// A device was found, came online or went offline.
+        /// A device was found, came online or went offline, or the pool was refreshed.
         /// </summary>
         public static event Action? OnDeviceScan;
 
@@ -19,6 +19,7 @@ namespace Zalvetia.Core.connectivity
         public static void PostDeviceRefresh()
         {
             OnDeviceRefresh?.Invoke();
+            PostDeviceScan();
         }
 
         public static void onDeviceOnline(Device device)

@@ -21,8 +21,8 @@ namespace Zalvetia.Core.connectivity
     {
         private static readonly UdpService instance = new UdpService();
 
-        // A device not online is started again only this long after its last start, so a scan does
-        // not open a second link while one is still being made.
+        // A known device not online is started again only this long after its last start, so a scan
+        // does not open a second link while one is still being made.
         private static readonly TimeSpan RestartAfter = TimeSpan.FromSeconds(15);
 
         private readonly Dictionary<string, DateTime> started = new Dictionary<string, DateTime>();
@@ -101,7 +101,8 @@ namespace Zalvetia.Core.connectivity
 
         /// <summary>
         /// A new device joins the pool and is started; a known one, or an offline placeholder,
-        /// takes the new values and is started when it is not online.
+        /// takes the new values and is started when it is not online and was not started within
+        /// RestartAfter.
         /// </summary>
         private void Found(JObject message, string ip)
         {
@@ -120,7 +121,8 @@ namespace Zalvetia.Core.connectivity
             }
             var pool = ConnectPool.getInstance();
             var device = pool.FindDevice(deviceNo);
-            if (device == null)
+            bool created = device == null;
+            if (created)
             {
                 device = new Device(deviceNo, ip, id, master, wired, syncId, mode, positionW, positionH, gw, gh, single);
                 pool.add(device);
@@ -131,7 +133,7 @@ namespace Zalvetia.Core.connectivity
             }
             lock (started)
             {
-                if (!device.IsOnline && (!started.TryGetValue(deviceNo, out var last) || DateTime.Now - last > RestartAfter))
+                if (!device.IsOnline && (created || !started.TryGetValue(deviceNo, out var last) || DateTime.Now - last > RestartAfter))
                 {
                     started[deviceNo] = DateTime.Now;
                     device.Start();
