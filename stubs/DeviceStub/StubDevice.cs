@@ -2,7 +2,9 @@
 // firmware rebuild: it listens on the device TCP port at the address it is given, keeps its own
 // state and answers each order the program sends from that state, in F1F2F3 … F4F5F6 frames. It
 // answers a UDP scan on the discovery port with its number and matrix fields, and on a 0x17
-// download order fetches the URL with HTTP GET and reports progress in 0x19 frames.
+// download order fetches the URL with HTTP GET and reports progress in 0x19 frames. When its
+// current song or play state changes it sends its 0x0D frame unasked, and when it is switched on or
+// off its 0x0C settings frame. An index past its playlist is answered with failure.
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -31,7 +33,8 @@ public class StubDevice : IDisposable
     public List<Song> PlayList = new List<Song>();
     public int CurrentSong, PlayState;
     public int Color, Speed = 1, Orientation, FlashCount, AllControl = -1, ControlMatchCount, FactoryResets;
-    public int Wired = 1, SyncId = 255, Master = 0, Mode = 0, PositionW, PositionH, Gw, Gh;
+    public int Wired = 1, SyncId = 255, Master = 0, Mode = 0, PositionW, PositionH, Gw, Gh, Id = 1;
+    public bool IsSingleDevice = true;
     // account, cloud, router, Wi-Fi, Bluetooth
     public string Account = "", Password = "", Domain = "", DomainPort = "", Ssid = "", RouterKey = "";
     public string WifiConnect = "", WifiPassword = "", BluetoothMac = "";
@@ -84,14 +87,14 @@ public class StubDevice : IDisposable
                 if (!text.Contains("\"scan\"")) continue;
                 var answer = Encoding.UTF8.GetBytes(new JObject
                 {
-                    ["deviceNo"] = DeviceNo, ["id"] = 1, ["master"] = Master, ["wired"] = Wired, ["syncId"] = SyncId, ["mode"] = Mode,
-                    ["positionW"] = PositionW, ["positionH"] = PositionH, ["gw"] = Gw, ["gh"] = Gh, ["isSingleDevice"] = true
+                    ["deviceNo"] = DeviceNo, ["id"] = Id, ["master"] = Master, ["wired"] = Wired, ["syncId"] = SyncId, ["mode"] = Mode,
+                    ["positionW"] = PositionW, ["positionH"] = PositionH, ["gw"] = Gw, ["gh"] = Gh, ["isSingleDevice"] = IsSingleDevice
                 }.ToString());
                 discovery.Send(answer, answer.Length, from);
             }
         }
-        catch (SocketException) { }
-        catch (ObjectDisposedException) { }
+        // closed by Dispose, which may happen mid-Receive
+        catch (Exception) { }
     }
 
     public StubDevice Start()
@@ -259,6 +262,8 @@ public class StubDevice : IDisposable
             case 0x1E:
                 for (int i = 0; i < PlayList.Count; i++)
                     yield return Text2(0x1E, SongJson(i), new[] { (byte)i });
+                // an empty list is one frame holding no song
+                if (PlayList.Count == 0) yield return Text2(0x1E, "", new byte[] { 0 });
                 break;
             case 0x01:
                 foreach (var index in p1.Select(b => (int)b).OrderByDescending(b => b))
@@ -266,11 +271,13 @@ public class StubDevice : IDisposable
                 yield return Result(0x01, 1);
                 break;
             case 0x02:
-                PlayList[p1[0]].name = S(JObject.Parse(Encoding.UTF8.GetString(p1.Skip(1).ToArray()))["name"]);
                 // the program reads a rename as done when byte 4 is not 1
+                if (p1[0] >= PlayList.Count) { yield return Result(0x02, 0); break; }
+                PlayList[p1[0]].name = S(JObject.Parse(Encoding.UTF8.GetString(p1.Skip(1).ToArray()))["name"]);
                 yield return Frame(0x02, new byte[] { 0 });
                 break;
             case 0x03:
+                if (p1[0] >= PlayList.Count || p1[1] >= PlayList.Count) { yield return Result(0x03, 0); break; }
                 var song = PlayList[p1[0]];
                 PlayList.RemoveAt(p1[0]);
                 PlayList.Insert(p1[1], song);
@@ -280,24 +287,25 @@ public class StubDevice : IDisposable
                 CurrentSong = p1[0];
                 PlayState = 1;
                 yield return Result(0x04, 1);
+                yield return CurrentSongFrame();
                 break;
             case 0x05:
                 PlayState = PlayState == 1 ? 0 : 1;
                 yield return Result(0x05, 1);
+                yield return CurrentSongFrame();
                 break;
-            case 0x06: Running = p1[0]; yield return Result(0x06, 1); break;
+            case 0x06:
+                Running = p1[0];
+                yield return Result(0x06, 1);
+                yield return SettingFrame();
+                break;
             case 0x07: Vol = p1[0]; yield return Result(0x07, 1); break;
             case 0x08: Light = p1[0]; yield return Result(0x08, 1); break;
             case 0x09: RawAngle = p1[0] * 256 + p1[1]; yield return Result(0x09, 1); break;
             case 0x0A: AutoStart = p1[0]; yield return Result(0x0A, 1); break;
             case 0x0B: PlayMode = p1[0]; yield return Result(0x0B, 1); break;
-            case 0x0C:
-                var s = new byte[] { 1, (byte)Vol, (byte)Light, (byte)(RawAngle >> 8), (byte)RawAngle, (byte)AutoStart,
-                    (byte)PlayMode, (byte)Breath, (byte)Running, (byte)TypeIndex, 0, (byte)BlueTooth, (byte)FastStop, 1,
-                    (byte)LongConnect, (byte)(ImageX >> 8), (byte)ImageX, (byte)(ImageY >> 8), (byte)ImageY };
-                yield return Frame(0x0C, new[] { (byte)s.Length }.Concat(s).ToArray());
-                break;
-            case 0x0D: yield return Frame(0x0D, new byte[] { 2, (byte)CurrentSong, (byte)PlayState }); break;
+            case 0x0C: yield return SettingFrame(); break;
+            case 0x0D: yield return CurrentSongFrame(); break;
             case 0x0E: Breath = p1[0]; yield return Result(0x0E, 1); break;
             case 0x0F: FactoryResets++; yield return Result(0x0F, 1); break;
             case 0x10: WifiConnect = t1; yield return Result(0x10, 1); break;
@@ -305,6 +313,7 @@ public class StubDevice : IDisposable
             case 0x13: yield return Text1(0x13, $"{{\"account\":\"{Account}\",\"pwd\":\"{Password}\"}}"); break;
             case 0x18: WifiPassword = t1; yield return Result(0x18, 1); break;
             case 0x1B:
+                if (JObject.Parse(t2).Properties().Any(pair => int.Parse(pair.Name) >= PlayList.Count)) { yield return Result(0x1B, 0); break; }
                 foreach (var pair in JObject.Parse(t2).Properties())
                     PlayList[int.Parse(pair.Name)].count = int.Parse(S(pair.Value));
                 yield return Result(0x1B, 1);
@@ -358,6 +367,7 @@ public class StubDevice : IDisposable
                 yield return Text2(0x3E, $"{{\"color\":\"{Color}\"}}", null, new byte[] { 0 });
                 break;
             case 0x49:
+                if (JObject.Parse(t1).Properties().Any(pair => int.Parse(pair.Name) >= PlayList.Count)) { yield return Result(0x49, 0); break; }
                 foreach (var pair in JObject.Parse(t1).Properties())
                     PlayList[int.Parse(pair.Name)].status = int.Parse(S(pair.Value));
                 yield return Result(0x49, 1);
@@ -382,6 +392,16 @@ public class StubDevice : IDisposable
             case 0x55: yield return Result(0x55, Orientation); break;
         }
     }
+
+    private byte[] SettingFrame()
+    {
+        var s = new byte[] { 1, (byte)Vol, (byte)Light, (byte)(RawAngle >> 8), (byte)RawAngle, (byte)AutoStart,
+            (byte)PlayMode, (byte)Breath, (byte)Running, (byte)TypeIndex, 0, (byte)BlueTooth, (byte)FastStop, 1,
+            (byte)LongConnect, (byte)(ImageX >> 8), (byte)ImageX, (byte)(ImageY >> 8), (byte)ImageY };
+        return Frame(0x0C, new[] { (byte)s.Length }.Concat(s).ToArray());
+    }
+
+    private byte[] CurrentSongFrame() => Frame(0x0D, new byte[] { 2, (byte)CurrentSong, (byte)PlayState });
 
     private string SongJson(int i)
     {

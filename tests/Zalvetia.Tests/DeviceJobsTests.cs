@@ -69,12 +69,9 @@ public class DeviceJobsTests : IDisposable
     public void Playback()
     {
         cmd.changeSong(2);
-        Until(() => stub.CurrentSong == 2 && stub.PlayState == 1);
+        Until(() => device.CurrentPlaySong == 2 && device.CurrentPlaySongPlayState == 1 && messages.Contains(DeviceMsgCode.CurrentPlaySong));
         cmd.pausePlay(2);
-        Until(() => stub.PlayState == 0);
-        cmd.currentSong();
-        Until(() => device.CurrentPlaySong == 2 && device.CurrentPlaySongPlayState == 0);
-        Assert.True(device.playList.Single(p => p.sort == 2).IsCurrentPlay);
+        Until(() => device.CurrentPlaySongPlayState == 0);
         cmd.setPlayModel(DeviceConstants.PlayModeRandom);
         Until(() => device.setting.playMode == DeviceConstants.PlayModeRandom);
         cmd.anglePicture();
@@ -85,11 +82,9 @@ public class DeviceJobsTests : IDisposable
     public void PowerOffAndOn()
     {
         cmd.turnOffDevice();
-        Until(() => stub.Running == 0);
-        cmd.getSetting();
         Until(() => device.setting.runing == 0);
         cmd.turnOnDevice();
-        Until(() => stub.Running == 1);
+        Until(() => device.setting.runing == 1);
     }
 
     [Fact]
@@ -155,6 +150,9 @@ public class DeviceJobsTests : IDisposable
         Until(() => device.playList.Any(p => p.sort == 1 && p.count == 5));
         cmd.deletePlayList(new[] { 0 });
         Until(() => device.playList.Count == 2 && device.playList.All(p => p.name != "b.mp4"));
+        lock (messages) messages.Clear();
+        cmd.deletePlayList(new[] { 1, 0 });
+        Until(() => device.playList.Count == 0 && messages.Contains(DeviceMsgCode.PlayListChange));
     }
 
     [Fact]
