@@ -313,8 +313,9 @@ public class StubDevice : IDisposable
             case 0x13: yield return Text1(0x13, $"{{\"account\":\"{Account}\",\"pwd\":\"{Password}\"}}"); break;
             case 0x18: WifiPassword = t1; yield return Result(0x18, 1); break;
             case 0x1B:
-                if (JObject.Parse(t2).Properties().Any(pair => int.Parse(pair.Name) >= PlayList.Count)) { yield return Result(0x1B, 0); break; }
-                foreach (var pair in JObject.Parse(t2).Properties())
+                var counts = JObject.Parse(t2).Properties().ToList();
+                if (counts.Any(pair => int.Parse(pair.Name) >= PlayList.Count)) { yield return Result(0x1B, 0); break; }
+                foreach (var pair in counts)
                     PlayList[int.Parse(pair.Name)].count = int.Parse(S(pair.Value));
                 yield return Result(0x1B, 1);
                 break;
@@ -367,8 +368,9 @@ public class StubDevice : IDisposable
                 yield return Text2(0x3E, $"{{\"color\":\"{Color}\"}}", null, new byte[] { 0 });
                 break;
             case 0x49:
-                if (JObject.Parse(t1).Properties().Any(pair => int.Parse(pair.Name) >= PlayList.Count)) { yield return Result(0x49, 0); break; }
-                foreach (var pair in JObject.Parse(t1).Properties())
+                var statuses = JObject.Parse(t1).Properties().ToList();
+                if (statuses.Any(pair => int.Parse(pair.Name) >= PlayList.Count)) { yield return Result(0x49, 0); break; }
+                foreach (var pair in statuses)
                     PlayList[int.Parse(pair.Name)].status = int.Parse(S(pair.Value));
                 yield return Result(0x49, 1);
                 break;
