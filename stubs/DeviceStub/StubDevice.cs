@@ -41,6 +41,7 @@ public class StubDevice : IDisposable
     public int BluetoothScan = -1;
     public string ArmVersion = "P65_1_4_5";
     public readonly List<byte> Orders = new List<byte>();
+    public readonly List<byte[]> Frames = new List<byte[]>();
     // the last download: the bytes fetched and the size and song the order named
     public byte[]? Downloaded;
     public long DownloadSize;
@@ -160,6 +161,7 @@ public class StubDevice : IDisposable
                     lock (this)
                     {
                         Orders.Add(frame[3]);
+                        Frames.Add(frame);
                         if (frame[3] == 0x17) Download(client, frame);
                         foreach (var reply in Answer(frame))
                         {
@@ -271,10 +273,9 @@ public class StubDevice : IDisposable
                 yield return Result(0x01, 1);
                 break;
             case 0x02:
-                // the program reads a rename as done when byte 4 is not 1
                 if (p1[0] >= PlayList.Count) { yield return Result(0x02, 0); break; }
                 PlayList[p1[0]].name = S(JObject.Parse(Encoding.UTF8.GetString(p1.Skip(1).ToArray()))["name"]);
-                yield return Frame(0x02, new byte[] { 0 });
+                yield return Result(0x02, 1);
                 break;
             case 0x03:
                 if (p1[0] >= PlayList.Count || p1[1] >= PlayList.Count) { yield return Result(0x03, 0); break; }

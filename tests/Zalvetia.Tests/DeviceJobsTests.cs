@@ -63,6 +63,9 @@ public class DeviceJobsTests : IDisposable
         Assert.Same(device, ConnectPool.getInstance().FindDevice(stub.DeviceNo));
         Assert.Contains(DeviceMsgCode.SettingChange, messages);
         Assert.Contains(DeviceMsgCode.PlayListChange, messages);
+        // the settings query carries the one payload byte its length declares
+        var query = stub.Frames.First(f => f[3] == 0x0C);
+        Assert.Equal(query.Length - 9, query[4]);
     }
 
     [Fact]

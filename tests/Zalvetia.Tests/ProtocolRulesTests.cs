@@ -118,8 +118,8 @@ public class ProtocolRulesTests
             return d;
         }
         Assert.Null(pool.GetMatrix(""));
-        Add("SN_P65_4", -1, -1);
-        Assert.Null(pool.GetMatrix(""));
+        var ungrouped = Add("SN_P65_4", -1, -1);
+        Assert.Equal(new[] { ungrouped }, pool.GetMatrix("").devices);
         var second = Add("SN_P65_1", 1, 1);
         var master = Add("SN_P65_2", 1, 0);
         var other = Add("SN_P65_3", 2, 0);

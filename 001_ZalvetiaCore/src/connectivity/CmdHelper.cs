@@ -210,7 +210,7 @@ public class CmdHelper
     //0C获取11路参数设置
     public void getSetting()
     {
-        var byteData = new byte[] { };
+        var byteData = new byte[] { 0x00 };
         this.cmd.Order_0C_getSetting(byteData);
     }
 
@@ -272,7 +272,7 @@ public class CmdHelper
             throw new Zalvetia.Core.exception.CloudAccountPwdException("云端账号或密码不正确");
         }
 
-        if (!Regex.IsMatch(account, "[a-zA-Z0-9_\u4e00-\u9fa5]+"))
+        if (!Regex.IsMatch(account, "^[a-zA-Z0-9_\u4e00-\u9fa5]+$"))
         {
             throw new Zalvetia.Core.exception.CloudAccountPwdException("云端账号或密码不正确");
         }
@@ -281,7 +281,7 @@ public class CmdHelper
             throw new Zalvetia.Core.exception.CloudAccountPwdException("云端账号或密码不正确");
         }
 
-        if (!Regex.IsMatch(password, "[0-9a-zA-Z_]{1,}"))
+        if (!Regex.IsMatch(password, "^[0-9a-zA-Z_]{1,}$"))
         {
             throw new Zalvetia.Core.exception.CloudAccountPwdException("云端账号或密码不正确");
         }
@@ -358,7 +358,7 @@ public class CmdHelper
     /// <param name="pwd">密码</param>
     public void setRouter(string ssid, string pwd)
     {
-        string res = "{\"ssid\":\"" + ssid + "\",\"key\":\"" + pwd + "\"}";
+        string res = "{\"ssid\":" + MessageUtils.serializeObject(ssid) + ",\"key\":" + MessageUtils.serializeObject(pwd) + "}";
         var byteData = MessageUtils.encodingString(System.Text.Encoding.UTF8.BodyName, res);
         this.cmd.Order_1C_setRouter(byteData);
     }

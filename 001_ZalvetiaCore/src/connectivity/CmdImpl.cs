@@ -186,8 +186,8 @@ namespace Zalvetia.Core.connectivity
 
         public void getSetting()
         {
-            // Sends order 0x0C with an empty payload.
-            byte[] data = new byte[0];
+            // Sends order 0x0C with the one payload byte its length declares, as the other queries do.
+            byte[] data = new byte[] { 0x00 };
             Order_0C_getSetting(data);
         }
 

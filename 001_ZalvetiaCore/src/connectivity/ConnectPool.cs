@@ -115,16 +115,13 @@ namespace Zalvetia.Core.connectivity
         [MethodImpl(MethodImplOptions.Synchronized)]
         public MatrixModelDTO GetMatrix(string matrixKey)
         {
-            // SkipWhile drops only the leading ungrouped devices and stops at the first grouped
-            // one. Ungrouped devices after that point are still grouped under NoMatrixKey, which
-            // is why that group is removed below. Sorting by master before GroupBy leaves each
+            // Ungrouped devices form the NoMatrixKey group, which is removed below and returned
+            // only when there is no other group. Sorting by master before GroupBy leaves each
             // group's list ordered by master.
             var groupKVP =_deviceNoMapDevice.Values
-                .SkipWhile(device => NoMatrixKey.Equals(MatrixGroupKey(device)))
                 .OrderBy(device => device.master).GroupBy(device => MatrixGroupKey(device))
                 .ToDictionary(g => g.Key, g => g.ToList());
-            // Returns null when the pool is empty or every device is ungrouped, because SkipWhile
-            // then skips them all.
+            // Returns null when the pool is empty.
             if (!groupKVP.Any())
             {
                 return null;

@@ -310,8 +310,7 @@ namespace Zalvetia.Core.connectivity
 
         internal override void Order_02_renamePlayList(byte[] data)
         {
-            // This reply is read from byte 4, unlike most replies, which use byte 5.
-            if (data[4] != 1)
+            if (data[5] == 1)
             {
                 logger.LogDebug("重命名播放列表成功");
                 playListDictionary.Clear();
