@@ -1,6 +1,7 @@
 using Cs.Common;
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Text.Json;
@@ -156,7 +157,7 @@ namespace Zalvetia.FFmpeg
         private static int GetVideoDurationSecond(string path)
         {
             var msg = GetMediaInformation(path);
-            return (int)Math.Round(double.Parse((string)msg["streams"][0]["duration"]));
+            return (int)Math.Round(double.Parse((string)msg["streams"][0]["duration"], CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -168,7 +169,7 @@ namespace Zalvetia.FFmpeg
             var info = ffProbeExeWithString($"-i \"{EscapeArg(path)}\" -show_entries format=duration -v quiet -of csv=\"p=0\"");
             try
             {
-                return (long)(double.Parse(info) * 1000);
+                return (long)(double.Parse(info, CultureInfo.InvariantCulture) * 1000);
             }
             catch (Exception)
             {

@@ -176,6 +176,11 @@ public class VideoTests : IClassFixture<Media>
     {
         Assert.Equal((320, 180), FFmpegHelper.GetVideoResolution(media.Clip));
         Assert.InRange(FFmpegHelper.GetVideoDurationMilliSecond(media.Clip), 1950, 2100);
+        // ffprobe prints a dot whatever the culture the program runs in
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try { Assert.InRange(FFmpegHelper.GetVideoDurationMilliSecond(media.Clip), 1950, 2100); }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
         Assert.Equal(0, FFmpegHelper.GetVideoDurationMilliSecond(Path.Combine(media.Dir, "missing.mp4")));
         Assert.True(FFmpegHelper.HasAudio(media.Clip));
         Assert.False(FFmpegHelper.HasAudio(media.Silent));
