@@ -165,11 +165,11 @@ namespace Zalvetia.Gui
         /// <param name="e"></param>
         private async void btn_close_click(object sender, RoutedEventArgs e)
         {
-            var result = (bool)await DialogHost.Show(new DialogMessage()
+            var result = await DialogHost.Show(new DialogMessage()
             {
                 DataContext = new DialogMessageViewModel()
                     {Msg = (string)FindResource("string_msg_exit")}
-            }, null, ExtendedOpenedEventHandler, ExtendedClosingEventHandler);
+            }, null, ExtendedOpenedEventHandler, ExtendedClosingEventHandler) is true;
 
             if (result)
             {
@@ -240,7 +240,7 @@ namespace Zalvetia.Gui
         {
             try
             {
-                Dictionary<string, string> updateInfo = updator.IsCanUpdate(BuildConfig.UPDATE_URL);
+                Dictionary<string, string> updateInfo = await Task.Run(() => updator.IsCanUpdate(BuildConfig.UPDATE_URL));
                 if (updateInfo == null)
                 {
                     return;

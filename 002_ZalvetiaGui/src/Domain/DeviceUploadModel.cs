@@ -56,19 +56,19 @@ namespace Zalvetia.Gui.Domain
             this.DeviceUploadProgressEvent = deviceUploadProgressEvent;
             // The stall monitor starts here, before Upload is called, with 5000 passed as both
             // timing arguments. UploadProgressTimeOffset stays 0 until Upload or a progress report
-            // sets it.
+            // sets it, and the monitor waits until then.
             UploadMonitor = ScheduleExecutor.execute(UploadMonitorExecutor, null, 5 * 1000, 5 * 1000);
             this.UploadModel = uploadModel;
             this.CountdownLatch = countdownLatch;
         }
 
         /// <summary>
-        /// Runs on the monitor timer. Once 60 or more seconds pass without a progress report, it
-        /// ends the upload as DOWNLOADFAILED, not TIMEOUT.
+        /// Runs on the monitor timer. Once Upload has started and 60 or more seconds pass without a
+        /// progress report, it ends the upload as DOWNLOADFAILED, not TIMEOUT.
         /// </summary>
         private void UploadMonitorExecutor(object state)
         {
-            if (Utils.LocalTimestampSecond() - UploadProgressTimeOffset >= 60)
+            if (UploadProgressTimeOffset != 0 && Utils.LocalTimestampSecond() - UploadProgressTimeOffset >= 60)
             {
                 //升级超时
                 OnDeviceUploadProgress(null, (int)UploadState.DOWNLOADFAILED);

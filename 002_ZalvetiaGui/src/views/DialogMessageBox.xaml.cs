@@ -18,7 +18,7 @@ namespace Zalvetia.Gui.views
         }
         private void btnOK_Click(object sender, RoutedEventArgs e)
         {
-            this.Close();
+            this.DialogResult = true;
             e.Handled = true;
         }
         private void btnCancel_Click(object sender, RoutedEventArgs e)
@@ -26,14 +26,16 @@ namespace Zalvetia.Gui.views
             this.Close();
             e.Handled = true;
         }
+        /// <summary>
+        /// The text when OK is pressed; null when the prompt is cancelled or closed.
+        /// </summary>
         public static string Prompt()
         {
             string msg = "";
             Application.Current.Dispatcher.Invoke(() =>
             {
                 var window = new DialogMessageBox();
-                window.ShowDialog();
-                msg = window.Msg;
+                msg = window.ShowDialog() == true ? window.Msg : null;
             });
             return msg;
         }

@@ -52,6 +52,9 @@ namespace Zalvetia.Gui.views
 
         private bool IsClose;
 
+        // The start of a reply frame that the last read cut off.
+        private byte[] pending = new byte[0];
+
         public PageBox()
         {
             lcp = new LcpImp();
@@ -159,8 +162,8 @@ namespace Zalvetia.Gui.views
                 // 关闭串口
                 serialPort?.Close();
                 // The watcher callback does not run on the UI thread, so the bound BoxList has to
-                // be cleared through the Dispatcher.
-                this.Dispatcher.Invoke(() => viewModel.BoxList?.Clear());
+                // be cleared through the Dispatcher, without waiting for it while the lock is held.
+                this.Dispatcher.BeginInvoke(() => viewModel.BoxList?.Clear());
             }
         }
 
@@ -197,6 +200,7 @@ namespace Zalvetia.Gui.views
                 return;
             }
 
+            pending = new byte[0];
             serialPort = SerialPortHelper.NewSerialPort(portName, SerialPortHelper.BaudRate_19200,
                 SerialPortHelper.DataBits_8, SerialPortHelper.StopBits_One);
 
@@ -293,6 +297,7 @@ namespace Zalvetia.Gui.views
                 {
                     byte[] bytes = new byte[sp.BytesToRead];
                     sp.Read(bytes, 0, bytes.Length);
+                    bytes = pending.Concat(bytes).ToArray();
 
                     // 字节码帧解析
                     Queue<byte[]> queue = new Queue<byte[]>();
@@ -655,7 +660,8 @@ namespace Zalvetia.Gui.views
 
         private void AddLod(LogMsgModel model)
         {
-            this.Dispatcher.Invoke(() =>
+            // Send logs while it holds the page lock, so the log is not waited for.
+            this.Dispatcher.BeginInvoke(() =>
             {
                 viewModel.LogList.Add(model);
                 if (viewModel.LogList.Count > 0)
@@ -686,9 +692,9 @@ namespace Zalvetia.Gui.views
 
             int i = 0;
 
-            // The loop expects the buffer to end exactly on a frame boundary. A cut-off frame
-            // makes the indexing or Array.Copy throw, which Read catches and logs as bad box data.
-            while (i <= buffer.Length - 1)
+            // A frame cut off at the end of the buffer is kept in pending, and the next read
+            // completes it.
+            while (i + 1 < buffer.Length && i + buffer[i + 1] + 3 <= buffer.Length)
             {
                 // Each frame's total length is its second byte plus 3. A frame whose second byte
                 // is 5 spans 8 bytes, so the next frame starts 8 bytes later. Several frames read
@@ -701,6 +707,7 @@ namespace Zalvetia.Gui.views
                 i += byteNum;
             }
 
+            pending = buffer.Skip(i).ToArray();
             return queue;
         }
 

@@ -352,7 +352,7 @@ namespace Zalvetia.Gui.views
                 }
             };
             object ret = await DialogHost.Show(view);
-            if ((bool)ret)
+            if (ret != null && (bool)ret)
             {
                 // transcode stays null until the first crop, so a confirmed cancel before then
                 // does nothing.
@@ -1050,7 +1050,7 @@ namespace Zalvetia.Gui.views
                 }
             };
             object ret = await DialogHost.Show(view);
-            if ((bool)ret)
+            if (ret != null && (bool)ret)
             {
                 // Other files keep their numbers, so deleting leaves a gap. New extractions still
                 // continue after the highest prefix.

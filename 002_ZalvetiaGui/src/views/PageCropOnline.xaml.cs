@@ -565,8 +565,7 @@ public partial class PageCropOnline : Page
                 Msg = CANCEL_TIPS_MSG,
             }
         });
-        var result = (bool)showResult;
-        if (result == true)
+        if (showResult is true)
         {
             // Set before the slots are released, so the loop that wakes up takes its cancel
             // branch.
@@ -623,6 +622,7 @@ public partial class PageCropOnline : Page
     private void ReUploadClick(object sender, RoutedEventArgs e)
     {
         ClearVideoTmpDir();
+        _IsCanceled = false;
         if (viewModel.ReUploadList.IsNullOrEmpty())
         {
             return;
@@ -1279,72 +1279,85 @@ public partial class PageCropOnline : Page
                 UploadSemaphore.WaitOne();
                 if (_IsCanceled)
                 {
-                    ReleaseSemaphore(SemaphoreCount);
+                    ReleaseSemaphore();
                     countdownLatch?.Reset();
                     return;
                 }
-                var connectPool = ConnectPool.getInstance();
-                DeviceModel? GUIDevice = viewModel.Matrix?.Devices?.FirstOrDefault(d => d.PositionH == h && d.PositionW == w);
-                Device device;
-                if (GUIDevice != null)
+                try
                 {
-                    device = connectPool.getDevice(GUIDevice.DeviceNo);
-                }
-                else
-                {
-                    device = connectPool.GetDevice(w, h, deviceType, SyncGroup);
-                }
+                    var connectPool = ConnectPool.getInstance();
+                    DeviceModel? GUIDevice = viewModel.Matrix?.Devices?.FirstOrDefault(d => d.PositionH == h && d.PositionW == w);
+                    Device device;
+                    if (GUIDevice != null)
+                    {
+                        device = connectPool.getDevice(GUIDevice.DeviceNo);
+                    }
+                    else
+                    {
+                        device = connectPool.GetDevice(w, h, deviceType, SyncGroup);
+                    }
 
-                // All clone tiles are zipped from the same transcoded file, so zip names come from
-                // a UUID instead of the tile position.
-                var zipName = Utils.GetSampleUUID() + ".zip";
-                if (device != null && device.IsMaster())
-                {
-                    var destFile = OptionsBuilder.GetDownloadTmpPath(zipName);
-                    FileUtils.ZipArchive(destFile, options.targetPath, options.audioPath);
-                    //压缩
-                    var url = HttpHelper.GetDownloadURL(OptionsBuilder.GetVideoTmpRelativePath(zipName));
-                    var duration = FFmpegHelper.GetVideoDurationMilliSecond(options.targetPath);
-                    var size = FileUtils.GetFizeSize(destFile);
-                    // VideoPath is kept so CloneReUpload can zip the same file again without
-                    // transcoding.
-                    var uploadModel = new UploadModel(w, h, gw, gh, deviceType, videoName, gw * gh, options.baseDire)
+                    // All clone tiles are zipped from the same transcoded file, so zip names come from
+                    // a UUID instead of the tile position.
+                    var zipName = Utils.GetSampleUUID() + ".zip";
+                    if (device != null && device.IsMaster())
                     {
-                        Url = url,
-                        ZipName = zipName,
-                        Time = duration,
-                        Size = size,
-                        VideoPath = options.targetPath
-                    };
-                    DeviceUploadModel deviceUploadModel = new DeviceUploadModel(device, new DeviceUploadProgressEvent(DeviceUploadProgressEvent), uploadModel, countdownLatch);
-                    lock (_uploadProgressLock)
-                    {
-                        uploadList.Add(deviceUploadModel);
+                        var destFile = OptionsBuilder.GetDownloadTmpPath(zipName);
+                        FileUtils.ZipArchive(destFile, options.targetPath, options.audioPath);
+                        //压缩
+                        var url = HttpHelper.GetDownloadURL(OptionsBuilder.GetVideoTmpRelativePath(zipName));
+                        var duration = FFmpegHelper.GetVideoDurationMilliSecond(options.targetPath);
+                        var size = FileUtils.GetFizeSize(destFile);
+                        // VideoPath is kept so CloneReUpload can zip the same file again without
+                        // transcoding.
+                        var uploadModel = new UploadModel(w, h, gw, gh, deviceType, videoName, gw * gh, options.baseDire)
+                        {
+                            Url = url,
+                            ZipName = zipName,
+                            Time = duration,
+                            Size = size,
+                            VideoPath = options.targetPath
+                        };
+                        DeviceUploadModel deviceUploadModel = new DeviceUploadModel(device, new DeviceUploadProgressEvent(DeviceUploadProgressEvent), uploadModel, countdownLatch);
+                        lock (_uploadProgressLock)
+                        {
+                            uploadList.Add(deviceUploadModel);
+                        }
+                        deviceUploadModel.Upload();
                     }
-                    deviceUploadModel.Upload();
+                    else
+                    {
+                        var destFile = OptionsBuilder.GetDownloadTmpPath(zipName);
+                        FileUtils.ZipArchive(destFile, options.targetPath);
+                        //压缩
+                        var url = HttpHelper.GetDownloadURL(OptionsBuilder.GetVideoTmpRelativePath(zipName));
+                        var duration = FFmpegHelper.GetVideoDurationMilliSecond(options.targetPath);
+                        var size = FileUtils.GetFizeSize(destFile);
+                        var uploadModel = new UploadModel(w, h, gw, gh, deviceType, videoName, gw * gh, options.baseDire)
+                        {
+                            Url = url,
+                            ZipName = zipName,
+                            Time = duration,
+                            Size = size,
+                            VideoPath = options.targetPath
+                        };
+                        DeviceUploadModel deviceUploadModel = new DeviceUploadModel(device, new DeviceUploadProgressEvent(DeviceUploadProgressEvent), uploadModel, countdownLatch);
+                        lock (_uploadProgressLock)
+                        {
+                            uploadList.Add(deviceUploadModel);
+                        }
+                        deviceUploadModel.Upload();
+                    }
                 }
-                else
+                catch (Exception exception)
                 {
-                    var destFile = OptionsBuilder.GetDownloadTmpPath(zipName);
-                    FileUtils.ZipArchive(destFile, options.targetPath);
-                    //压缩
-                    var url = HttpHelper.GetDownloadURL(OptionsBuilder.GetVideoTmpRelativePath(zipName));
-                    var duration = FFmpegHelper.GetVideoDurationMilliSecond(options.targetPath);
-                    var size = FileUtils.GetFizeSize(destFile);
-                    var uploadModel = new UploadModel(w, h, gw, gh, deviceType, videoName, gw * gh, options.baseDire)
-                    {
-                        Url = url,
-                        ZipName = zipName,
-                        Time = duration,
-                        Size = size,
-                        VideoPath = options.targetPath
-                    };
-                    DeviceUploadModel deviceUploadModel = new DeviceUploadModel(device, new DeviceUploadProgressEvent(DeviceUploadProgressEvent), uploadModel, countdownLatch);
-                    lock (_uploadProgressLock)
-                    {
-                        uploadList.Add(deviceUploadModel);
-                    }
-                    deviceUploadModel.Upload();
+                    // As in Upload: the tile goes on the retry list, frees its slot and counts the
+                    // latch down, and the loop goes on with the next tile.
+                    var uploadModel = new UploadModel(w, h, gw, gh, deviceType, videoName, gw * gh, options.baseDire) { VideoPath = options.targetPath };
+                    viewModel.AddReUploadModel(uploadModel);
+                    ReleaseSemaphore();
+                    countdownLatch?.Signal();
+                    UpDateLog(null, null, new LogMsgModel() { Message = $"{h}-{w} {exception.Message}", IsSuccess = false });
                 }
             }
         }
@@ -1370,6 +1383,7 @@ public partial class PageCropOnline : Page
     private async void CloneReUploadClick(object sender, RoutedEventArgs e)
     {
         ClearVideoTmpDir();
+        _IsCanceled = false;
         if (viewModel.ReUploadList.IsNullOrEmpty())
         {
             return;
@@ -1405,68 +1419,81 @@ public partial class PageCropOnline : Page
                 countdownLatch?.Reset();
                 return;
             }
-            var connectPool = ConnectPool.getInstance();
-            DeviceModel? GUIDevice = viewModel.Matrix?.Devices?.FirstOrDefault(d => d.PositionH == model.PositionH && d.PositionW == model.PositionW);
-            Device device;
-            if (GUIDevice != null)
+            try
             {
-                device = connectPool.getDevice(GUIDevice.DeviceNo);
-            }
-            else
-            {
-                device = connectPool.GetDevice(model.PositionW, model.PositionH, model.DeviceType, SyncGroup);
-            }
+                var connectPool = ConnectPool.getInstance();
+                DeviceModel? GUIDevice = viewModel.Matrix?.Devices?.FirstOrDefault(d => d.PositionH == model.PositionH && d.PositionW == model.PositionW);
+                Device device;
+                if (GUIDevice != null)
+                {
+                    device = connectPool.getDevice(GUIDevice.DeviceNo);
+                }
+                else
+                {
+                    device = connectPool.GetDevice(model.PositionW, model.PositionH, model.DeviceType, SyncGroup);
+                }
 
-            var zipName = Utils.GetSampleUUID() + ".zip";
-            if (device != null && device.IsMaster())
-            {
-                var destFile = OptionsBuilder.GetDownloadTmpPath(zipName);
-                var videoName1 = Path.GetFileNameWithoutExtension(model.VideoPath);
-                // The audio path is derived from the video file name under the same base folder as
-                // the first upload.
-                var audioPath = OptionsBuilder.TranscodeAudioPath(model.VideoBaseDir, videoName1);
-                FileUtils.ZipArchive(destFile, model.VideoPath, audioPath);
-                //压缩
-                var url = HttpHelper.GetDownloadURL(OptionsBuilder.GetVideoTmpRelativePath(zipName));
-                var duration = FFmpegHelper.GetVideoDurationMilliSecond(model.VideoPath);
-                var size = FileUtils.GetFizeSize(destFile);
-                var _uploadModel = new UploadModel(model.PositionW, model.PositionH, model.Gw, model.Gh, model.DeviceType, model.VideoName, reUploadModels.Count, model.VideoBaseDir)
+                var zipName = Utils.GetSampleUUID() + ".zip";
+                if (device != null && device.IsMaster())
                 {
-                    Url = url,
-                    ZipName = zipName,
-                    Time = duration,
-                    Size = size,
-                    VideoPath = model.VideoPath
-                };
-                DeviceUploadModel deviceUploadModel = new DeviceUploadModel(device, new DeviceUploadProgressEvent(DeviceUploadProgressEvent), _uploadModel, countdownLatch);
-                lock (_uploadProgressLock)
-                {
-                    uploadList.Add(deviceUploadModel);
+                    var destFile = OptionsBuilder.GetDownloadTmpPath(zipName);
+                    var videoName1 = Path.GetFileNameWithoutExtension(model.VideoPath);
+                    // The audio path is derived from the video file name under the same base folder as
+                    // the first upload.
+                    var audioPath = OptionsBuilder.TranscodeAudioPath(model.VideoBaseDir, videoName1);
+                    FileUtils.ZipArchive(destFile, model.VideoPath, audioPath);
+                    //压缩
+                    var url = HttpHelper.GetDownloadURL(OptionsBuilder.GetVideoTmpRelativePath(zipName));
+                    var duration = FFmpegHelper.GetVideoDurationMilliSecond(model.VideoPath);
+                    var size = FileUtils.GetFizeSize(destFile);
+                    var _uploadModel = new UploadModel(model.PositionW, model.PositionH, model.Gw, model.Gh, model.DeviceType, model.VideoName, reUploadModels.Count, model.VideoBaseDir)
+                    {
+                        Url = url,
+                        ZipName = zipName,
+                        Time = duration,
+                        Size = size,
+                        VideoPath = model.VideoPath
+                    };
+                    DeviceUploadModel deviceUploadModel = new DeviceUploadModel(device, new DeviceUploadProgressEvent(DeviceUploadProgressEvent), _uploadModel, countdownLatch);
+                    lock (_uploadProgressLock)
+                    {
+                        uploadList.Add(deviceUploadModel);
+                    }
+                    deviceUploadModel.Upload();
                 }
-                deviceUploadModel.Upload();
+                else
+                {
+                    var destFile = OptionsBuilder.GetDownloadTmpPath(zipName);
+                    FileUtils.ZipArchive(destFile, model.VideoPath);
+                    //压缩
+                    var url = HttpHelper.GetDownloadURL(OptionsBuilder.GetVideoTmpRelativePath(zipName));
+                    var duration = FFmpegHelper.GetVideoDurationMilliSecond(model.VideoPath);
+                    var size = FileUtils.GetFizeSize(destFile);
+                    var _uploadModel = new UploadModel(model.PositionW, model.PositionH, model.Gw, model.Gh, model.DeviceType, model.VideoName, reUploadModels.Count, model.VideoBaseDir)
+                    {
+                        Url = url,
+                        ZipName = zipName,
+                        Time = duration,
+                        Size = size,
+                        VideoPath = model.VideoPath
+                    };
+                    DeviceUploadModel deviceUploadModel = new DeviceUploadModel(device, new DeviceUploadProgressEvent(DeviceUploadProgressEvent), _uploadModel, countdownLatch);
+                    lock (_uploadProgressLock)
+                    {
+                        uploadList.Add(deviceUploadModel);
+                    }
+                    deviceUploadModel.Upload();
+                }
             }
-            else
+            catch (Exception exception)
             {
-                var destFile = OptionsBuilder.GetDownloadTmpPath(zipName);
-                FileUtils.ZipArchive(destFile, model.VideoPath);
-                //压缩
-                var url = HttpHelper.GetDownloadURL(OptionsBuilder.GetVideoTmpRelativePath(zipName));
-                var duration = FFmpegHelper.GetVideoDurationMilliSecond(model.VideoPath);
-                var size = FileUtils.GetFizeSize(destFile);
-                var _uploadModel = new UploadModel(model.PositionW, model.PositionH, model.Gw, model.Gh, model.DeviceType, model.VideoName, reUploadModels.Count, model.VideoBaseDir)
-                {
-                    Url = url,
-                    ZipName = zipName,
-                    Time = duration,
-                    Size = size,
-                    VideoPath = model.VideoPath
-                };
-                DeviceUploadModel deviceUploadModel = new DeviceUploadModel(device, new DeviceUploadProgressEvent(DeviceUploadProgressEvent), _uploadModel, countdownLatch);
-                lock (_uploadProgressLock)
-                {
-                    uploadList.Add(deviceUploadModel);
-                }
-                deviceUploadModel.Upload();
+                // As in ReUpload: the tile goes back on the retry list, frees its slot and counts
+                // the latch down.
+                var _uploadModel = new UploadModel(model.PositionW, model.PositionH, model.Gw, model.Gh, model.DeviceType, model.VideoName, reUploadModels.Count, model.VideoBaseDir) { VideoPath = model.VideoPath };
+                viewModel.AddReUploadModel(_uploadModel);
+                ReleaseSemaphore();
+                countdownLatch?.Signal();
+                UpDateLog(null, null, new LogMsgModel() { Message = $"{model.PositionH}-{model.PositionW} {exception.Message}", IsSuccess = false });
             }
         }
     }

@@ -399,7 +399,7 @@ namespace Zalvetia.Gui.views
                             if (GlobalVariable.IsShowConfigMatrixDialog)
                             {
                                 string msg = (string)ResourceHelper.FindResource("string_label_selectorcreateMatrix");
-                                if((bool)await DialogHost.Show(new DialogMessage { DataContext = new DialogMessageViewModel { Msg = msg } }))
+                                if(await DialogHost.Show(new DialogMessage { DataContext = new DialogMessageViewModel { Msg = msg } }) is true)
                                 {
                                     GlobalVariable.IsShowConfigMatrixDialog = false;
 
@@ -430,12 +430,12 @@ namespace Zalvetia.Gui.views
         /// <param name="e"></param>
         private void OnGroupCheckBoxChecked(object sender, EventArgs e)
         {
-            FindMatrix();
+            FindMatrixAsync();
         }
 
         private void OnGroupCheckBoxUnChecked(object sender, EventArgs e)
         {
-            FindMatrix();
+            FindMatrixAsync();
         }
 
          
@@ -1232,8 +1232,12 @@ namespace Zalvetia.Gui.views
         private void BreathLightClick(object sender, RoutedEventArgs e)
         {
             this.CurrentDevice = this.DeviceListView.SelectedItem as Device;
-            // This sends the opposite of the last reported breath flag. The local setting is not
-            // changed here.
+            // This sends the opposite of the last reported breath flag, and nothing before the
+            // device has sent its setting. The local setting is not changed here.
+            if (this.CurrentDevice?.setting == null)
+            {
+                return;
+            }
             this.CurrentDevice?.cmdHelper?.setBreathingLight(this.CurrentDevice.setting.breath == 0 ? 1 : 0);
         }
 
@@ -1241,6 +1245,10 @@ namespace Zalvetia.Gui.views
         private void AutoStartClick(object sender, RoutedEventArgs e)
         {
             this.CurrentDevice = this.DeviceListView.SelectedItem as Device;
+            if (this.CurrentDevice?.setting == null)
+            {
+                return;
+            }
             this.CurrentDevice?.cmdHelper?.setAutoStart(this.CurrentDevice.setting.autoStart == 0 ? 1 : 0);
         }
 
@@ -1348,7 +1356,7 @@ namespace Zalvetia.Gui.views
                 DataContext = new DialogMessageViewModel
                 {
                     Msg = msg,
-                    IsCheckBoxChecked = true,
+                    IsCheckBoxChecked = IsDeviceMoreThanOne,
                     IsEnableCheckedBox = IsDeviceMoreThanOne ,
                     CheckBoxMsg = checkBoxmsg
                 }
@@ -1356,9 +1364,9 @@ namespace Zalvetia.Gui.views
 
             //show the dialog
             object result = await DialogHost.Show(view, null, null);
-            // For a single device the checkbox starts checked and is disabled, so the delete
-            // always goes to every device in the list.
-            if ( (bool)result)
+            // For a single device the checkbox starts unchecked and is disabled, so the delete
+            // goes to that device alone.
+            if (result != null && (bool)result)
             {
                 //视频模型
                 DialogMessageViewModel model = view.DataContext as DialogMessageViewModel;

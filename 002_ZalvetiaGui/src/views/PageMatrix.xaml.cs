@@ -114,14 +114,14 @@ namespace Zalvetia.Gui.views
 
             var msg = (string)ResourceHelper.FindResource("string_msg_delete");
 
-            // The dialog must close with a bool parameter, because the result is unboxed directly.
-            var confirm = (bool)await DialogHost.Show(new DialogMessage
+            // Only a true result deletes; a dialog closed without a choice gives null.
+            var confirm = await DialogHost.Show(new DialogMessage
             {
                 DataContext = new DialogMessageViewModel
                 {
                     Msg = msg
                 },
-            });
+            }) is true;
 
             if (confirm)
             {
@@ -761,9 +761,13 @@ namespace Zalvetia.Gui.views
             }
             else
             {
-                var reInitDevice = UnUsableDeviceMap[deviceModel.DeviceNo];
-                UsableDeviceList.Add(reInitDevice);
-                UnUsableDeviceMap.Remove(reInitDevice.DeviceNo);
+                // A saved device that is not connected was never put in the map.
+                var reInitDevice = UnUsableDeviceMap.GetValueOrDefault(deviceModel.DeviceNo);
+                if (reInitDevice != null)
+                {
+                    UsableDeviceList.Add(reInitDevice);
+                }
+                UnUsableDeviceMap.Remove(deviceModel.DeviceNo);
                 UpdateDeviceList(UsableDeviceList);
 
                 deviceModel.DeviceNo = "";
@@ -814,6 +818,11 @@ namespace Zalvetia.Gui.views
 
                     // SyncGroupCombobox items must be boxed ints for the cast to yield a value.
                     var syncGroupItem = SyncGroupCombobox.SelectedItem as int?;
+                    if (!syncGroupItem.HasValue)
+                    {
+                        DialogHelper.ShowInfo("string_msg_setmatrixSyncGroup");
+                        return;
+                    }
                     int syncId = syncGroupItem.Value;
 
                     deviceModel.DeviceNo = currentDevice.DeviceNo;
@@ -849,13 +858,17 @@ namespace Zalvetia.Gui.views
                     deviceModel.IsSetPosition = false;
                     deviceModel.SetPositionTryTime = 0;
 
-                    var oldDevice = UnUsableDeviceMap[deviceModel.DeviceNo];
-                    UsableDeviceList.Add(oldDevice);
-                    UnUsableDeviceMap.Remove(oldDevice.DeviceNo);
+                    // A saved device that is not connected was never put in the map.
+                    var oldDevice = UnUsableDeviceMap.GetValueOrDefault(deviceModel.DeviceNo);
+                    if (oldDevice != null)
+                    {
+                        UsableDeviceList.Add(oldDevice);
+                    }
+                    UnUsableDeviceMap.Remove(deviceModel.DeviceNo);
                     UpdateDeviceList(UsableDeviceList);
 
                     deviceModel.DeviceNo = "";
-                    oldDevice.cmdHelper?.clearMatrixPosition();
+                    oldDevice?.cmdHelper?.clearMatrixPosition();
                 }
             }
             else
@@ -900,9 +913,12 @@ namespace Zalvetia.Gui.views
                     deviceModel.Id = -1;
                     deviceModel.IsSetPosition = false;
                     deviceModel.SetPositionTryTime = 0;
-                    var oldDevice = UnUsableDeviceMap[deviceModel.DeviceNo];
-                    UsableDeviceList.Add(oldDevice);
-                    UnUsableDeviceMap.Remove(oldDevice.DeviceNo);
+                    var oldDevice = UnUsableDeviceMap.GetValueOrDefault(deviceModel.DeviceNo);
+                    if (oldDevice != null)
+                    {
+                        UsableDeviceList.Add(oldDevice);
+                    }
+                    UnUsableDeviceMap.Remove(deviceModel.DeviceNo);
                     UpdateDeviceList(UsableDeviceList);
                     deviceModel.DeviceNo = "";
                 }
@@ -917,46 +933,51 @@ namespace Zalvetia.Gui.views
             // releasing, the same cell twice.
             lock (_lock)
             {
-                // Only cells still waiting for a reply are considered. OnDeviceMessageListen
-                // clears IsSettingPosition once a position report arrives.
-                var notSettingPositionDevices = viewModel.MatrixDeviceList.Where(deviceModel => !string.IsNullOrEmpty(deviceModel.DeviceNo) && deviceModel.IsSettingPosition).ToList();
-                foreach (var deviceModel in notSettingPositionDevices)
+                // The cells, the usable list and the map are changed on the UI thread, so the
+                // timer does its part there too.
+                Dispatcher.Invoke(() =>
                 {
-                    if (deviceModel.SetPositionTryTime > 0)
+                    // Only cells still waiting for a reply are considered. OnDeviceMessageListen
+                    // clears IsSettingPosition once a position report arrives.
+                    var notSettingPositionDevices = viewModel.MatrixDeviceList.Where(deviceModel => !string.IsNullOrEmpty(deviceModel.DeviceNo) && deviceModel.IsSettingPosition).ToList();
+                    foreach (var deviceModel in notSettingPositionDevices)
                     {
-
-                        // A resend happens once at least 2 seconds have passed since the last
-                        // send. With SetPositionTryTime 2, a device gets the first command plus up
-                        // to two resends.
-                        if (Utils.LocalTimestampSecond() - deviceModel.SetPositionDueTime >= 2)
+                        if (deviceModel.SetPositionTryTime > 0)
                         {
-                            deviceModel.SetPositionTryTime--;
-                            deviceModel.SetPositionDueTime = Utils.LocalTimestampSecond();
 
-                            //超时没有设置位置成功
-                            Device device = UnUsableDeviceMap[deviceModel.DeviceNo];
-                            device?.cmdHelper?.setMatrixPosition(deviceModel.Wired, deviceModel.SyncId, deviceModel.Master, deviceModel.Mode, 
-                                deviceModel.PositionW, deviceModel.PositionH, deviceModel.Gw, deviceModel.Gh);
-                        }
+                            // A resend happens once at least 2 seconds have passed since the last
+                            // send. With SetPositionTryTime 2, a device gets the first command plus up
+                            // to two resends.
+                            if (Utils.LocalTimestampSecond() - deviceModel.SetPositionDueTime >= 2)
+                            {
+                                deviceModel.SetPositionTryTime--;
+                                deviceModel.SetPositionDueTime = Utils.LocalTimestampSecond();
+
+                                //超时没有设置位置成功
+                                Device device = UnUsableDeviceMap[deviceModel.DeviceNo];
+                                device?.cmdHelper?.setMatrixPosition(deviceModel.Wired, deviceModel.SyncId, deviceModel.Master, deviceModel.Mode, 
+                                    deviceModel.PositionW, deviceModel.PositionH, deviceModel.Gw, deviceModel.Gh);
+                            }
                         
-                    }
-                    else
-                    {
-                        // Out of retries with no confirmed position, the device returns to the
-                        // usable list and the cell is emptied.
-                        if (!deviceModel.IsSetPosition)
-                        {
-                            deviceModel.SetPositionTryTime = 0;
-                            deviceModel.IsSettingPosition = false;
-                            var oldDevice = UnUsableDeviceMap[deviceModel.DeviceNo];
-                            UsableDeviceList.Add(oldDevice);
-                            UnUsableDeviceMap.Remove(oldDevice.DeviceNo);
-                            UpdateDeviceList(UsableDeviceList);
-                            deviceModel.DeviceNo = "";
                         }
-                    }
+                        else
+                        {
+                            // Out of retries with no confirmed position, the device returns to the
+                            // usable list and the cell is emptied.
+                            if (!deviceModel.IsSetPosition)
+                            {
+                                deviceModel.SetPositionTryTime = 0;
+                                deviceModel.IsSettingPosition = false;
+                                var oldDevice = UnUsableDeviceMap[deviceModel.DeviceNo];
+                                UsableDeviceList.Add(oldDevice);
+                                UnUsableDeviceMap.Remove(oldDevice.DeviceNo);
+                                UpdateDeviceList(UsableDeviceList);
+                                deviceModel.DeviceNo = "";
+                            }
+                        }
 
-                }
+                    }
+                });
             }
             
         }
@@ -967,78 +988,82 @@ namespace Zalvetia.Gui.views
         /// </summary>
         public void OnDeviceMessageListen(Device device, DeviceMsgCode code, string? position, int? downloadState)
         {
-            switch (code)
+            // Reports come on the device's thread; the cells, the usable list and the map are
+            // changed on the UI thread.
+            Dispatcher.Invoke(() =>
             {
-                // A fresh connection prompts a position query, whose answer comes back as
-                // MATRIX_POSITION.
-                case DeviceMsgCode.SetMatixPosition:
-                    device.cmdHelper.getMatrixPosition();
-                    break;
-                case DeviceMsgCode.GetMatrixPosition:
-                    // Matched by DeviceNo, so reports from devices in no cell are ignored.
-                    var settingDevice = viewModel.MatrixDeviceList.FirstOrDefault(deviceModel => deviceModel.DeviceNo == device.DeviceNo);
-                    if (settingDevice != null)
-                    {
-                        // For wired 0 only the position and grid size are compared.
-                        if(device.wired == 0)
+                switch (code)
+                {
+                    // A fresh connection prompts a position query, whose answer comes back as
+                    // MATRIX_POSITION.
+                    case DeviceMsgCode.SetMatixPosition:
+                        device.cmdHelper.getMatrixPosition();
+                        break;
+                    case DeviceMsgCode.GetMatrixPosition:
+                        // Matched by DeviceNo, so reports from devices in no cell are ignored.
+                        var settingDevice = viewModel.MatrixDeviceList.FirstOrDefault(deviceModel => deviceModel.DeviceNo == device.DeviceNo);
+                        if (settingDevice != null)
                         {
-                            if(device.PositionW != settingDevice.PositionW || device.PositionH != settingDevice.PositionH
-                                || device.gw != settingDevice.Gw || device.gh != settingDevice.Gh)
+                            // For wired 0 only the position and grid size are compared.
+                            if(device.wired == 0)
                             {
+                                if(device.PositionW != settingDevice.PositionW || device.PositionH != settingDevice.PositionH
+                                    || device.gw != settingDevice.Gw || device.gh != settingDevice.Gh)
+                                {
+                                    settingDevice.SetPositionTryTime = 0;
+                                    var oldDevice = UnUsableDeviceMap[settingDevice.DeviceNo];
+                                    UsableDeviceList.Add(oldDevice);
+                                    UnUsableDeviceMap.Remove(oldDevice.DeviceNo);
+                                    UpdateDeviceList(UsableDeviceList);
+                                    settingDevice.DeviceNo = "";
+                                }
+                                else
+                                {
+                                    settingDevice.IsSetPosition = true;
+                                }
+                                settingDevice.IsSettingPosition = false;
+                            }
+                            else if (device.wired == 2)
+                            {
+                                // With TryTime 0 and IsSetPosition true, the executor no longer
+                                // resends to or releases this cell.
                                 settingDevice.SetPositionTryTime = 0;
-                                var oldDevice = UnUsableDeviceMap[settingDevice.DeviceNo];
-                                UsableDeviceList.Add(oldDevice);
-                                UnUsableDeviceMap.Remove(oldDevice.DeviceNo);
-                                UpdateDeviceList(UsableDeviceList);
-                                settingDevice.DeviceNo = "";
+                                settingDevice.IsSetPosition = true;
+                                Dispatcher.Invoke(() =>
+                                {
+                                    DialogHelper.ShowInfo("string_msg_NoWirelessModel");
+                                });
                             }
                             else
                             {
-                                settingDevice.IsSetPosition = true;
+                                // If any field differs from what was sent, the device is freed and the
+                                // cell emptied.
+                                if(device.wired != settingDevice.Wired ||
+                                    device.syncId != settingDevice.SyncId
+                                    || device.master != settingDevice.Master
+                                    || device.mode != settingDevice.Mode
+                                    || device.PositionW != settingDevice.PositionW
+                                    || device.PositionH != settingDevice.PositionH
+                                    || device.gw != settingDevice.Gw
+                                    || device.gh != settingDevice.Gh)
+                                {
+                                    settingDevice.SetPositionTryTime = 0;
+                                    var oldDevice = UnUsableDeviceMap[settingDevice.DeviceNo];
+                                    UsableDeviceList.Add(oldDevice);
+                                    UnUsableDeviceMap.Remove(oldDevice.DeviceNo);
+                                    UpdateDeviceList(UsableDeviceList);
+                                    settingDevice.DeviceNo = "";
+                                }
+                                else
+                                {
+                                    settingDevice.IsSetPosition = true;
+                                }
+                                settingDevice.IsSettingPosition = false;
                             }
-                            settingDevice.IsSettingPosition = false;
                         }
-                        else if (device.wired == 2)
-                        {
-                            // With TryTime 0 and IsSetPosition true, the executor no longer
-                            // resends to or releases this cell. The dialog goes through the
-                            // Dispatcher because this handler may run off the UI thread.
-                            settingDevice.SetPositionTryTime = 0;
-                            settingDevice.IsSetPosition = true;
-                            Dispatcher.Invoke(() =>
-                            {
-                                DialogHelper.ShowInfo("string_msg_NoWirelessModel");
-                            });
-                        }
-                        else
-                        {
-                            // If any field differs from what was sent, the device is freed and the
-                            // cell emptied.
-                            if(device.wired != settingDevice.Wired ||
-                                device.syncId != settingDevice.SyncId
-                                || device.master != settingDevice.Master
-                                || device.mode != settingDevice.Mode
-                                || device.PositionW != settingDevice.PositionW
-                                || device.PositionH != settingDevice.PositionH
-                                || device.gw != settingDevice.Gw
-                                || device.gh != settingDevice.Gh)
-                            {
-                                settingDevice.SetPositionTryTime = 0;
-                                var oldDevice = UnUsableDeviceMap[settingDevice.DeviceNo];
-                                UsableDeviceList.Add(oldDevice);
-                                UnUsableDeviceMap.Remove(oldDevice.DeviceNo);
-                                UpdateDeviceList(UsableDeviceList);
-                                settingDevice.DeviceNo = "";
-                            }
-                            else
-                            {
-                                settingDevice.IsSetPosition = true;
-                            }
-                            settingDevice.IsSettingPosition = false;
-                        }
-                    }
-                    break;
-            }
+                        break;
+                }
+            });
         }
 
         #region 同步模式选择

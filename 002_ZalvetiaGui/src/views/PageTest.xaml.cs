@@ -119,7 +119,8 @@ namespace Zalvetia.Gui.views
             List<DeviceModel> deviceList = new List<DeviceModel>();
             deviceList.Add(device1);
             deviceList.Add(device2);
-
+            matrix.Devices = deviceList;
+            db.UpdateMatrix();
         }
 
         private void AddMatrix2(object sender, RoutedEventArgs e)
@@ -208,6 +209,8 @@ namespace Zalvetia.Gui.views
             deviceList.Add(device2);
             deviceList.Add(device3);
             deviceList.Add(device4);
+            matrix.Devices = deviceList;
+            db.UpdateMatrix();
         }
 
         private void AddMatrix3(object sender, RoutedEventArgs e)

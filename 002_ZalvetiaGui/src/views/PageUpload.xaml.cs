@@ -165,27 +165,40 @@ namespace Zalvetia.Gui.views
 
                 // The base directory is created after the clear, so it exists when the transcoder
                 // writes its output.
-                FileUtils.CreateDir(options.baseDire);
-                UpdateUploadState(true);
-                if (transcode.transcode(options))
+                try
                 {
-                    // Each run uses a random zip name, so repeated uploads of the same video get
-                    // distinct names. The archive holds both the video file and the audio file.
-                    string zipName = Utils.GetSampleUUID() + ".zip";
-                    string zipPath = System.IO.Path.Combine(options.baseDire, zipName);
-                    FileUtils.ZipArchive(zipPath, new string[]{options.targetPath, options.audioPath});
-                    // The device downloads the zip from this URL. A retry reuses the same URL and
-                    // zip name, so it depends on the zip still being in place, and the next upload
-                    // run clears the directory.
-                    var relativePath = OptionsBuilder.TranscodeVideoRelativeZipPath(options.relativeDir, zipName);
-                    var url = HttpHelper.GetDownloadURL(relativePath);
-                    var time = FFmpegHelper.GetVideoDurationMilliSecond(options.targetPath);
-                    var size = FileUtils.GetFizeSize(zipPath);
-                    var videoName = options.videoName;
-                    upload(zipName, url, time, size, videoName);
+                    FileUtils.CreateDir(options.baseDire);
+                    UpdateUploadState(true);
+                    // A cancel confirmed after the transcode, or while zipping, stops the upload.
+                    if (transcode.transcode(options) && !_IsCanceled)
+                    {
+                        // Each run uses a random zip name, so repeated uploads of the same video get
+                        // distinct names. The archive holds both the video file and the audio file.
+                        string zipName = Utils.GetSampleUUID() + ".zip";
+                        string zipPath = System.IO.Path.Combine(options.baseDire, zipName);
+                        FileUtils.ZipArchive(zipPath, new string[]{options.targetPath, options.audioPath});
+                        // The device downloads the zip from this URL. A retry reuses the same URL and
+                        // zip name, so it depends on the zip still being in place, and the next upload
+                        // run clears the directory.
+                        var relativePath = OptionsBuilder.TranscodeVideoRelativeZipPath(options.relativeDir, zipName);
+                        var url = HttpHelper.GetDownloadURL(relativePath);
+                        var time = FFmpegHelper.GetVideoDurationMilliSecond(options.targetPath);
+                        var size = FileUtils.GetFizeSize(zipPath);
+                        var videoName = options.videoName;
+                        if (!_IsCanceled)
+                        {
+                            upload(zipName, url, time, size, videoName);
+                        }
+                    }
+                    else
+                    {
+                        UpdateUploadState(false);
+                    }
                 }
-                else
+                catch (Exception ex)
                 {
+                    UpDateLog(progress: null, ProgressMessage: null,
+                        logMsg: new LogMsgModel() { Message = viewModel.FileName + " " + UploadFailMsg + ", " + ex.Message, IsSuccess = false });
                     UpdateUploadState(false);
                 }
             });
@@ -288,7 +301,7 @@ namespace Zalvetia.Gui.views
         }
 
         /// <summary>
-        /// The dialog result is cast to bool. Only a true result cancels, and the cancel reaches
+        /// Only a true dialog result cancels, and the cancel reaches
         /// only the transcoder held in the transcode field.
         /// </summary>
         private async void CancelClick(object sender, RoutedEventArgs e)
@@ -301,7 +314,7 @@ namespace Zalvetia.Gui.views
             dialog.DataContext = dialogVm;
             
             var result = await DialogHost.Show(dialog);
-            if ((bool)result)
+            if (result != null && (bool)result)
             {
                 _IsCanceled = true;
                 UpdateUploadState(false);
