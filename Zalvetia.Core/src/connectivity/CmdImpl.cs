@@ -1,4 +1,5 @@
 using Cs.Common;
+using Zalvetia.Core.constants;
 using Zalvetia.Core.utils;
 using System.Text;
 
@@ -13,7 +14,7 @@ namespace Zalvetia.Core.connectivity
         /// Holds the connector rather than a socket, so each send reads socketContext afresh and
         /// uses whatever socket the connector holds at that moment.
         /// </summary>
-        private TcpConnector _tcpContext;
+        private TcpConnector _tcpConnector;
 
         /// <summary>
         /// Serializes writes made through send(), so two frames built on different threads are not
@@ -23,7 +24,7 @@ namespace Zalvetia.Core.connectivity
 
         public CmdImpl(TcpConnector tcpConnector)
         {
-            _tcpContext = tcpConnector;
+            _tcpConnector = tcpConnector;
         }
         /// <summary>
         /// 请求单个播放列表
@@ -44,7 +45,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_01_deletePlayList(byte[] data)
         {
-            byte[] order = new byte[] { 0x01 };
+            byte[] order = new byte[] { OrderConstants.ORDER_01_DELETE_PLAYLIST };
             // The length is a single byte. Convert.ToByte throws OverflowException for payloads
             // over 255 bytes, and that happens before send() is reached, so the exception is not
             // logged here and reaches the caller. A null data also throws here. The same rule
@@ -60,7 +61,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_02_renamePlayList(byte[] data)
         {
-            byte[] order = new byte[] { 0x02 };
+            byte[] order = new byte[] { OrderConstants.ORDER_02_RENAME_PLAY_LIST };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -72,7 +73,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_03_adjustPlayList(byte[] data)
         {
-            byte[] order = new byte[] { 0x03 };
+            byte[] order = new byte[] { OrderConstants.ORDER_03_ADJUST_PLAY_LIST };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -83,7 +84,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data">byte[2] 1-循环当前列表，2-播放某一首歌曲，3-下一首歌曲，4-上一首歌曲</param>
         public void Order_04_ChangeSong(byte[] data)
         {
-            byte[] order = new byte[] { 0x04 };
+            byte[] order = new byte[] { OrderConstants.ORDER_04_Change_Song };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -95,7 +96,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_05_PausePlay(byte[] data)
         {
-            byte[] order = new byte[] { 0x05 };
+            byte[] order = new byte[] { OrderConstants.ORDER_05_PAUSE_PLAY };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -107,7 +108,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_06_startStopDevice(byte[] data)
         {
-            byte[] order = new byte[] { 0x06 };
+            byte[] order = new byte[] { OrderConstants.ORDER_06_START_STOP_DEVICE };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -118,7 +119,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_07_adjustVol(byte[] data)
         {
-            byte[] order = new byte[] { 0x07 };
+            byte[] order = new byte[] { OrderConstants.ORDER_07_ADJUST_VOL };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -130,7 +131,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_08_adjustLight(byte[] data)
         {
-            byte[] order = new byte[] { 0x08 };
+            byte[] order = new byte[] { OrderConstants.ORDER_08_ADJUST_LIGHT };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -142,7 +143,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_09_adjustAngle(byte[] data)
         {
-            byte[] order = new byte[] { 0x09 };
+            byte[] order = new byte[] { OrderConstants.ORDER_09_ADJUST_CORN };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -154,7 +155,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_0A_setAutoStart(byte[] data)
         {
-            byte[] order = new byte[] { 0x0A };
+            byte[] order = new byte[] { OrderConstants.ORDER_0A_SET_AUTOOPEN };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -165,7 +166,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_0B_setPlayModel(byte[] data)
         {
-            byte[] order = new byte[] { 0x0B };
+            byte[] order = new byte[] { OrderConstants.ORDER_0B_SET_PLAYMODE };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -178,7 +179,7 @@ namespace Zalvetia.Core.connectivity
         {
             // The length byte is fixed at 1 and is not taken from data.Length, whatever the caller
             // passes.
-            byte[] order = new byte[] { 0x0C };
+            byte[] order = new byte[] { OrderConstants.ORDER_0C_GET_SETTING };
             byte[] length = new byte[] { 0x01 };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -197,7 +198,7 @@ namespace Zalvetia.Core.connectivity
         public void Order_0D_currentSong()
         {
             byte[] data = new byte[] { 0x00 };
-            byte[] order = { 0x0D };
+            byte[] order = { OrderConstants.ORDER_0D_CURRENT_SONG };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -209,7 +210,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_0E_setBreathingLight(byte[] data)
         {
-            byte[] order = new byte[] { 0x0E };
+            byte[] order = new byte[] { OrderConstants.ORDER_0E_SET_BREATH };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -221,7 +222,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_0F_restoreFactory(byte[] data)
         {
-            byte[] order = new byte[] { 0x0F };
+            byte[] order = new byte[] { OrderConstants.ORDER_0F_RECOVERY_FACTORY };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -232,9 +233,8 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_10_connectCloud(byte[] data)
         {
-            byte[] order = new byte[] { 0x10 };
-            int x = data.Length;
-            byte[] length = new byte[] { Convert.ToByte(x) };
+            byte[] order = new byte[] { OrderConstants.ORDER_10_CONNECT_CLOUD };
+            byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
         }
@@ -244,7 +244,7 @@ namespace Zalvetia.Core.connectivity
         /// </summary>
         public void Order_12_getArmVersion()
         {
-            byte[] order = new byte[] { 0x12 };
+            byte[] order = new byte[] { OrderConstants.ORDER_12_GET_ARM_VERSION };
             byte[] length = new byte[] { 0x01 };
             byte[] content = new byte[] { 0x00 };
             byte[] frame = MessageUtils.getDataFrame(order, length, content);
@@ -256,7 +256,7 @@ namespace Zalvetia.Core.connectivity
         /// </summary>
         public void Order_13_getDeivceCloudAccount()
         {
-            byte[] order = new byte[] { 0x13 };
+            byte[] order = new byte[] { OrderConstants.ORDER_13_GET_DEVICE_ACCOUNT };
             byte[] length = new byte[] { 0x01 };
             byte[] content = new byte[] { 0x00 };
             byte[] frame = MessageUtils.getDataFrame(order, length, content);
@@ -278,7 +278,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_18_setWifiPassword(byte[] data)
         {
-            byte[] order = new byte[] { 0x18 };
+            byte[] order = new byte[] { OrderConstants.ORDER_18_SET_WIFI_PASSWORD };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -308,7 +308,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_1B_setPlayCount(byte[] data)
         {
-            byte[] order = new byte[] { 0x1B };
+            byte[] order = new byte[] { OrderConstants.ORDER_1B_SET_PLAYCOUNT };
             int length = data.Length;
             // The length is two bytes, big-endian, high byte first. Example: 300 bytes gives 0x01,
             // 0x2C. The masks keep only the low 16 bits, so 65536 bytes gives 0x00, 0x00 instead
@@ -326,7 +326,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_1C_setRouter(byte[] data)
         {
-            byte[] order = new byte[] { 0x1C };
+            byte[] order = new byte[] { OrderConstants.ORDER_1C_SET_ROUTER };
             int length = data.Length;
             // Same two-byte big-endian length as Order_1B_setPlayCount; payloads above 65535 bytes
             // wrap.
@@ -342,7 +342,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_1D_setLongConnectCloud(byte[] data)
         {
-            byte[] order = new byte[] { 0x1D };
+            byte[] order = new byte[] { OrderConstants.ORDER_1D_SET_LONG_CONNECT_CLOUD };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -352,7 +352,7 @@ namespace Zalvetia.Core.connectivity
         /// </summary>
         public void Order_1E_getPlayListLoop()
         {
-            byte[] order = new byte[] { 0x1E };
+            byte[] order = new byte[] { OrderConstants.ORDER_1E_GET_PLAYLIST_LOOP };
             byte[] data = new byte[1];
             // The frame is the order code plus one zero byte, with no separate length array.
             byte[] frame = MessageUtils.getDataFrame(order, data);
@@ -364,7 +364,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_20_bluetoothSwitch(byte[] data)
         {
-            byte[] order = new byte[] { 0x20 };
+            byte[] order = new byte[] { OrderConstants.ORDER_20_BLUETOOTH_SWITCH };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -393,7 +393,7 @@ namespace Zalvetia.Core.connectivity
         public void Order_22_connectBluetooth(byte[] data)
         {
             // No length field is added; data follows the order code exactly as given.
-            byte[] frame = MessageUtils.getDataFrame(new byte[] { 0x22 }, data);
+            byte[] frame = MessageUtils.getDataFrame(new byte[] { OrderConstants.ORDER_22_CONNECT_BLUETOOTH }, data);
             send(frame);
         }
 
@@ -403,7 +403,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="state"></param>
         private void toggleScanBluetooth(int state)
         {
-            byte[] order = new byte[] { 0x21 };
+            byte[] order = new byte[] { OrderConstants.ORDER_21_BLUETOOTH_SCAN };
             // Callers pass only 0x01 to start or 0x00 to stop. A value above 255 would throw in
             // Convert.ToByte.
             byte[] data = new byte[] { Convert.ToByte(state) };
@@ -418,7 +418,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_23_setElectricMotorSpeed(byte[] data)
         {
-            byte[] order = new byte[] { 0x23 };
+            byte[] order = new byte[] { OrderConstants.ORDER_23_ELECTRIC_MOTOR_SPEED };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -431,7 +431,7 @@ namespace Zalvetia.Core.connectivity
         {
             // Uses the same order code 0x23 as the setter; only the fixed one-byte 0x00 payload
             // sets this request apart.
-            byte[] order = new byte[] { 0x23 };
+            byte[] order = new byte[] { OrderConstants.ORDER_23_ELECTRIC_MOTOR_SPEED };
             byte[] data = new byte[] { 0x00 };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
@@ -464,10 +464,9 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_27_setCloudDomain(byte[] data)
         {
-            byte[] order = new byte[1] { 0x27 };
-            int x = data.Length;
+            byte[] order = new byte[1] { OrderConstants.ORDER_27_SET_CLOUD_DOMAIN };
             // Two-byte big-endian length; for example, a 20-byte domain gives 0x00, 0x14.
-            int len1 = (x >> 8) & 0xFF;
+            int len1 = (data.Length >> 8) & 0xFF;
             int len2 = (data.Length & 0xff);
             byte[] length = new byte[] { Convert.ToByte(len1), Convert.ToByte(len2) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
@@ -480,10 +479,9 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_28_setCloudAccountPwd(byte[] data)
         {
-            byte[] order = new byte[1] { 0x28 };
-            int x = data.Length;
+            byte[] order = new byte[1] { OrderConstants.ORDER_28_SET_CLOUD_ACCOUNT_INFO };
             // Two-byte big-endian length, computed the same way as for the cloud domain.
-            int len1 = (x >> 8) & 0xFF;
+            int len1 = (data.Length >> 8) & 0xFF;
             int len2 = (data.Length & 0xff);
             byte[] length = new byte[2] { Convert.ToByte(len1), Convert.ToByte(len2) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
@@ -495,7 +493,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_29_setFastStop(byte[] data)
         {
-            byte[] order = new byte[1] { 0x29 };
+            byte[] order = new byte[1] { OrderConstants.ORDER_29_SET_FAST_STOP };
             byte[] len = new byte[1] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, len, data);
             send(frame);
@@ -505,7 +503,7 @@ namespace Zalvetia.Core.connectivity
         /// </summary>
         public void Order_2B_getCloudDomain()
         {
-            byte[] order = new byte[] { 0x2B };
+            byte[] order = new byte[] { OrderConstants.ORDER_2B_GET_CLOUD_DOMAIN };
             byte[] data = new byte[] { 0x01 };
             byte[] len = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, len, data);
@@ -516,7 +514,7 @@ namespace Zalvetia.Core.connectivity
         /// </summary>
         public void Order_2C_getRouter()
         {
-            byte[] order = new byte[] { 0x2C };
+            byte[] order = new byte[] { OrderConstants.ORDER_2C_GET_ROUTER };
             byte[] data = new byte[] { 0x01 };
             byte[] len = new byte[] { 0x01 };
             byte[] frame = MessageUtils.getDataFrame(order, len, data);
@@ -528,7 +526,7 @@ namespace Zalvetia.Core.connectivity
         /// </summary>
         public void Order_2D_communicationDebug()
         {
-            byte[] order = new byte[] { 0x2D };
+            byte[] order = new byte[] { OrderConstants.ORDER_2D_COMMUNICATION_DEBUG };
             string dataStr = "{\"mcu\",\"cnt\":\"500\",\"idle\":\"67\"}";
             // The literal is plain ASCII, so its UTF-8 byte count equals its character count and
             // fits well within the two-byte length.
@@ -547,7 +545,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_2E_imgeMove(byte[] data)
         {
-            byte[] order = new byte[] { 0x2E };
+            byte[] order = new byte[] { OrderConstants.ORDER_2E_IMAGE_MOVE };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -568,7 +566,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_33_allControll(byte[] data)
         {
-            byte[] order = new byte[] { 0x33 };
+            byte[] order = new byte[] { OrderConstants.ORDER_33_ALL_CONTROL };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -576,7 +574,7 @@ namespace Zalvetia.Core.connectivity
 
         public void Order_37_replyReceive100Progress()
         {
-            byte[] order = new byte[] { 0x37 };
+            byte[] order = new byte[] { OrderConstants.ORDER_37_RECEIVE_100PROGRESS };
             byte[] data = new byte[1] { 0x01 };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
@@ -589,7 +587,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_39_controllMatch(byte[] data)
         {
-            byte[] order = new byte[] { 0x39 };
+            byte[] order = new byte[] { OrderConstants.ORDER_39_CONTROL_MATCH };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -627,11 +625,10 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_3D_setColor(byte[] data)
         {
-            byte[] order = new byte[1] { 0x3D };
-            int x = data.Length;
+            byte[] order = new byte[1] { OrderConstants.ORDER_3D_SET_COULD_WARM_COLOR };
             // Two-byte big-endian length; payloads above 65535 bytes wrap to the low 16 bits.
-            int len1 = (x >> 8) & 0xFF;
-            int len2 = (x & 0xff);
+            int len1 = (data.Length >> 8) & 0xFF;
+            int len2 = (data.Length & 0xff);
             byte[] length = new byte[2] { Convert.ToByte(len1), Convert.ToByte(len2) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -639,7 +636,7 @@ namespace Zalvetia.Core.connectivity
 
         public void Order_3E_getTone()
         {
-            byte[] order = new byte[] { 0x3E };
+            byte[] order = new byte[] { OrderConstants.ORDER_3E_GET_COULD_WARM_COLOR };
             byte[] data = new byte[] { 0x00 };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
@@ -652,7 +649,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_49_togglePlayList(byte[] data)
         {
-            byte[] order = new byte[] { 0x49 };
+            byte[] order = new byte[] { OrderConstants.ORDER_49_TOGGLE_PLAYLIST };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -664,7 +661,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_50_setMatrixPosition(byte[] data)
         {
-            byte[] order = new byte[] { 0x50 };
+            byte[] order = new byte[] { OrderConstants.ORDER_50_SET_MATRIX_POSITION };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -675,7 +672,7 @@ namespace Zalvetia.Core.connectivity
         /// </summary>
         public void Order_51_getMatrixPosition()
         {
-            byte[] order = new byte[] { 0x51 };
+            byte[] order = new byte[] { OrderConstants.ORDER_51_GET_MATRIX_POSITION };
             byte[] data = new byte[] { 0x01 };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
@@ -688,7 +685,7 @@ namespace Zalvetia.Core.connectivity
         /// <param name="data"></param>
         public void Order_52_setOrientation(byte[] data)
         {
-            byte[] order = new byte[] { 0x52 };
+            byte[] order = new byte[] { OrderConstants.ORDER_52_SET_ORIENTATION };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -701,7 +698,7 @@ namespace Zalvetia.Core.connectivity
         {
             // The payload is a single zero byte from the zero-filled array.
             byte[] data = new byte[1];
-            byte[] order = new byte[1] { 0x53 };
+            byte[] order = new byte[1] { OrderConstants.ORDER_53_CLEAR_MATRIX_POSITION };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -713,7 +710,7 @@ namespace Zalvetia.Core.connectivity
         public void Order_54_flashBreathLight()
         {
             byte[] data = new byte[1];
-            byte[] order = new byte[1] { 0x54 };
+            byte[] order = new byte[1] { OrderConstants.ORDER_54_TWINKLE_BREATH_LIGHT };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -725,7 +722,7 @@ namespace Zalvetia.Core.connectivity
         public void Order_55_getOrientation()
         {
             byte[] data = new byte[1];
-            byte[] order = new byte[1] { 0x55 };
+            byte[] order = new byte[1] { OrderConstants.ORDER_55_GET_ORIENTATION };
             byte[] length = new byte[] { Convert.ToByte(data.Length) };
             byte[] frame = MessageUtils.getDataFrame(order, length, data);
             send(frame);
@@ -753,7 +750,7 @@ namespace Zalvetia.Core.connectivity
             {
                 try
                 {
-                    _tcpContext.socketContext?.Send(data);
+                    _tcpConnector.socketContext?.Send(data);
                 }
                 catch (Exception ex)
                 {
@@ -772,8 +769,7 @@ namespace Zalvetia.Core.connectivity
             // send(): it takes no SendLock and catches nothing, so an exception from Send reaches
             // the caller.
             byte[] heartbeat = new byte[] { 0x09, 0x09, 0x09 };
-            var info = _tcpContext.socketContext;
-            info?.Send(heartbeat);
+            _tcpConnector.socketContext?.Send(heartbeat);
         }
     }
 }
