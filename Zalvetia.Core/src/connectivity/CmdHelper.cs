@@ -1,5 +1,6 @@
 namespace Zalvetia.Core.connectivity;
 
+using Zalvetia.Core.constants;
 using Zalvetia.Core.entity;
 using Zalvetia.Core.services;
 using Zalvetia.Core.utils;
@@ -267,7 +268,7 @@ public class CmdHelper
             throw new Zalvetia.Core.exception.CloudAccountPwdException("云端账号或密码不正确");
         }
 
-        if (account.Length < 3)
+        if (account.Length < GlobalConstants.CLOUD_ACCOUNT_MIN_LENGTH)
         {
             throw new Zalvetia.Core.exception.CloudAccountPwdException("云端账号或密码不正确");
         }
@@ -276,7 +277,7 @@ public class CmdHelper
         {
             throw new Zalvetia.Core.exception.CloudAccountPwdException("云端账号或密码不正确");
         }
-        if (password.Length < 8)
+        if (password.Length < GlobalConstants.PASSWORD_MIN_LENGTH)
         {
             throw new Zalvetia.Core.exception.CloudAccountPwdException("云端账号或密码不正确");
         }
@@ -745,7 +746,6 @@ public class CmdHelper
     {
        
 
-        int order = 0x17;
         // The "####" and "&&&&" markers are four-character placeholders for the file size and
         // time. They are swapped for binary values only after the whole text has been hex-encoded.
         string WGET_DOWNLOAD_CMD = "{"+url + "}{size:####,name:\"" + zipName + "\",time:&&&&,\"logId\":" +0 + " ,\"uid\":0,\"song\":\""+ vidoeName + "\"}";
@@ -772,19 +772,19 @@ public class CmdHelper
         // the 06 byte, the checksum and the frame markers. Only the low 16 bits go out, high byte
         // first.
         int cmdLength = HexStringToBytes(res).Length;
-        string rd = string.Format("{0:x2}", (cmdLength >> 8) & 0xFF);
-        string th = string.Format("{0:x2}", cmdLength & 0xFF);
-        string fi = string.Format("{0:x2}", order);
-        string si = string.Format("{0:x2}", 6);
+        string lengthHighHex = string.Format("{0:x2}", (cmdLength >> 8) & 0xFF);
+        string lengthLowHex = string.Format("{0:x2}", cmdLength & 0xFF);
+        string orderHex = string.Format("{0:x2}", OrderConstants.ORDER_17_WGETOTA_CONFIRM_DOWNLOAD);
+        string sixHex = string.Format("{0:x2}", 6);
         // The checksum covers order, length, 06 and payload. It excludes the F1F2F3 header and the
         // F4F5F6 trailer, so they must not be added here.
-        String checkNp = fi + rd + th + si + res;
-        String checkDataStr = Valid(HexStringToBytes(checkNp));
+        String checkedHex = orderHex + lengthHighHex + lengthLowHex + sixHex + res;
+        String checksumHex = Valid(HexStringToBytes(checkedHex));
         // The frame is F1F2F3, then order, then length (2 bytes), then 06, then payload, then
         // checksum (1 byte), then F4F5F6. Mixing uppercase and lowercase hex is fine because the
         // base-16 parse accepts both.
-        String strNp = "F1F2F3" + fi + rd + th + si + res + checkDataStr + "F4F5F6";
-        cmd.Order_17_wgetOTAConfirmDownload(HexStringToBytes(strNp));
+        String frameHex = OrderConstants.DATA_GRAM_HEAD + orderHex + lengthHighHex + lengthLowHex + sixHex + res + checksumHex + OrderConstants.DATA_GRAM_TAIL;
+        cmd.Order_17_wgetOTAConfirmDownload(HexStringToBytes(frameHex));
     }
     private String BytesToHexString(byte[] bytes)
     {
