@@ -1,5 +1,6 @@
 using System.Collections.Concurrent;
 using System.Runtime.CompilerServices;
+using Zalvetia.Core.constants;
 using Zalvetia.Core.entity;
 
 namespace Zalvetia.Core.connectivity
@@ -157,7 +158,7 @@ namespace Zalvetia.Core.connectivity
             // A syncId of -1 marks a device as ungrouped. Otherwise the key joins syncId, gw and
             // gh: syncId 3, gw 2, gh 2 gives "3_2_2", so one syncId with different gw or gh values
             // forms separate groups.
-            if(device.syncId == -1)
+            if(device.syncId == DeviceConstants.DefaultSyncId)
             {
                 return NoMatrixKey;
             }

@@ -24,19 +24,19 @@ namespace Zalvetia.Core.connectivity
         private ILogger logger = LogUtils.getLogger();
         public string ip = "";
 
-        public int id { get; set; } = -1;
+        public int id { get; set; } = DeviceConstants.DefaultId;
 
-        public int master { get; set; } = -1;
+        public int master { get; set; } = DeviceConstants.DefaultMaster;
 
-        public int wired { get; set; } = -1;
+        public int wired { get; set; } = DeviceConstants.DefaultWired;
 
-        public int syncId { get; set; } = -1;
+        public int syncId { get; set; } = DeviceConstants.DefaultSyncId;
 
-        public int mode { get; set; } = -1;
+        public int mode { get; set; } = DeviceConstants.DefaultMode;
 
-        public int gw { get; set; } = -1;
+        public int gw { get; set; } = DeviceConstants.DefaultGw;
 
-        public int gh { get; set; } = -1;
+        public int gh { get; set; } = DeviceConstants.DefaultGh;
 
         public int PositionW { get; set; }
 
@@ -244,7 +244,7 @@ namespace Zalvetia.Core.connectivity
             Color = -1;
             IsOnline = false;
             CurrentPlaySong = 1;
-            CurrentPlaySongPlayState = 0;
+            CurrentPlaySongPlayState = DeviceConstants.PlaySongPlayStatePause;
             IsSingleDevice = false;
             SetSpeedMilliseconds = 0;
             IsGetCloudAccount = false;
@@ -495,9 +495,9 @@ namespace Zalvetia.Core.connectivity
 
             currentAngle = (int)Math.Round(currentAngle / (device.angle * 1.0f / 360));
 
-            if (currentAngle >= 360)
+            if (currentAngle >= DeviceConstants.MaxAngle)
             {
-                currentAngle = 360;
+                currentAngle = DeviceConstants.MaxAngle;
             }
             setting.angle = currentAngle;
             setting.autoStart = customData[5];
@@ -518,7 +518,7 @@ namespace Zalvetia.Core.connectivity
         {
             CurrentPlaySong = data[5];
             CurrentPlaySongPlayState = data[6];
-            logger.LogDebug("-------Order_0D_currentSong 当前播放曲目：{0}, 播放状态：{1}, {2}", CurrentPlaySong, CurrentPlaySongPlayState == 1 ? "播放" : "暂停", DeviceNo);
+            logger.LogDebug("-------Order_0D_currentSong 当前播放曲目：{0}, 播放状态：{1}, {2}", CurrentPlaySong, CurrentPlaySongPlayState == DeviceConstants.PlaySongPlayStatePlaying ? "播放" : "暂停", DeviceNo);
             // The current track number is copied onto every playlist entry so each item can show
             // it.
             foreach (PlayListModel item in playListDictionary.Values.ToList())
@@ -610,7 +610,7 @@ namespace Zalvetia.Core.connectivity
             // A missing or non-numeric "perc" throws here, and nothing in this method catches it.
             int perc = int.Parse((string)jNode["perc"]);
             // 100上传成功;101磁盘空间不足;102SD卡插上才能上传;104正在上传中,105文件名重命名为相同的名称
-            if (perc == 100)
+            if (perc == DeviceConstants.DownloadSucess)
             {
                 IsUploading = false;
                 // The unit is acknowledged before the playlist is refetched, with a short pause
@@ -618,22 +618,22 @@ namespace Zalvetia.Core.connectivity
                 cmdHelper.ReplyReceive100Progress();
                 Thread.Sleep(300);
                 cmdHelper.getPlayList();
-                OnDeviceUploadProgress?.Invoke(perc, 100);
+                OnDeviceUploadProgress?.Invoke(perc, DeviceConstants.DownloadSucess);
             }
-            else if (perc == 101)
+            else if (perc == DeviceConstants.DownloadFail)
             {
                 IsUploading = false;
-                OnDeviceUploadProgress?.Invoke(perc, 101);
+                OnDeviceUploadProgress?.Invoke(perc, DeviceConstants.DownloadFail);
             }
-            else if (perc == 102)
+            else if (perc == DeviceConstants.DownloadExist)
             {
                 IsUploading = false;
-                OnDeviceUploadProgress?.Invoke(perc, 102);
+                OnDeviceUploadProgress?.Invoke(perc, DeviceConstants.DownloadExist);
             }
             else
             {
                 IsUploading = true;
-                OnDeviceUploadProgress?.Invoke(perc, 104);
+                OnDeviceUploadProgress?.Invoke(perc, DeviceConstants.DownloadProgress);
             }
         }
 
@@ -986,7 +986,7 @@ namespace Zalvetia.Core.connectivity
         public Boolean IsMaster()
         {
             // Only 0 marks the master, so the default of -1 reads as not master.
-            return master == 0;
+            return master == DeviceConstants.MasterId;
         }
     }
 }

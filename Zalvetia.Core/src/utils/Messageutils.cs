@@ -24,26 +24,26 @@ public static class MessageUtils
         var header = Convert.ToHexString(new[] { dataGram[0], dataGram[1], dataGram[2] });
         var tail = Convert.ToHexString(new[] { dataGram[len - 3], dataGram[len - 2], dataGram[len - 1] });
 
-        if (!"F1F2F3".Equals(header.ToUpper()) ||
-            !"F4F5F6".Equals(tail.ToUpper()))
+        if (!OrderConstants.DATA_GRAM_HEAD.Equals(header.ToUpper()) ||
+            !OrderConstants.DATA_GRAM_TAIL.Equals(tail.ToUpper()))
         {
             return false;
         }
 
         // Commands 0x02, 0x27 and 0x11 are accepted without a checksum check, and 0x25 is always
         // rejected.
-        var cmd = Convert.ToInt32(dataGram[3] & 0xFF);
-        if (cmd == 0x02)
+        var cmd = dataGram[3] & 0xFF;
+        if (cmd == OrderConstants.ORDER_02_RENAME_PLAY_LIST)
         {
             return true;
         }
         
-        if (cmd == 0x27)
+        if (cmd == OrderConstants.ORDER_27_SET_CLOUD_DOMAIN)
         {
             return true;
         }
 
-        if (cmd == 0x25)
+        if (cmd == OrderConstants.ORDER_25_ERROR_MESSAGE)
         {
             return false;
         }
@@ -56,7 +56,7 @@ public static class MessageUtils
         // The checksum covers the command through the last payload byte, stopping before the
         // checksum at len-4. For 0x3E the byte just before the checksum is also left out.
         var dataLen = dataGram.Length - 7;
-        if (cmd == 0x3E)
+        if (cmd == OrderConstants.ORDER_3E_GET_COULD_WARM_COLOR)
         {
             dataLen = dataGram.Length - 8;
         }
@@ -162,9 +162,7 @@ public static class MessageUtils
 
         var checkNum = new[] { getCrc(data) };
 
-        var dataFrame = head.Concat(data).Concat(checkNum).Concat(tail).ToArray();
-
-        return dataFrame;
+        return head.Concat(data).Concat(checkNum).Concat(tail).ToArray();
     }
 
     public static byte[] getCustomData(byte[] dataFrame, int offset, int len)
@@ -180,8 +178,7 @@ public static class MessageUtils
     public static int convertInt(byte h, byte l)
     {
         // Big-endian: h = 0x01 and l = 0x2C give 300.
-        int value = ((h & 0xFF) << 8) | (l & 0xFF);
-        return value;
+        return ((h & 0xFF) << 8) | (l & 0xFF);
     }
 
     public static List<T>? convertToList<T>(string value)
