@@ -55,7 +55,7 @@ public class LCPCmd
     public const int LcpCmd_Error_Code_0XF9 = 0XF9;
 
     //数据类型值不在范围之内
-    public const int LcpCmd_Error_Code_0X8 = 0XF8;
+    public const int LcpCmd_Error_Code_0XF8 = 0XF8;
 
     //人体感应插拔状态读取错误
     public const int LcpCmd_Error_Code_0XF7 = 0XF7;
