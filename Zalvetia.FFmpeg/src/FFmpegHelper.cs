@@ -42,7 +42,7 @@ namespace Zalvetia.FFmpeg
             double oH = tH - 2 * centerH;
 
             // videoH and gh must be non-zero. A zero height gives an infinite or NaN ratio.
-            double whrO = videoW * 1.0f / videoH;
+            double whrO = videoW / videoH;
             double whrG = (gw * 1.0) / gh;
 
             double adaptiveW = oW;
@@ -53,13 +53,11 @@ namespace Zalvetia.FFmpeg
             // side.
             if (whrO > whrG)
             {
-                double H = adaptiveW / whrO;
-                adaptiveH = (int)H;
+                adaptiveH = (int)(adaptiveW / whrO);
             }
             else if (whrO < whrG)
             {
-                double W = adaptiveH * whrO;
-                adaptiveW = (int)W;
+                adaptiveW = (int)(adaptiveH * whrO);
             }
 
             tW = Math.Ceiling(tW);
@@ -97,7 +95,7 @@ namespace Zalvetia.FFmpeg
             double oH = Math.Sqrt(2) * r;
 
 
-            double whrO = videoW * 1.0f / videoH;
+            double whrO = videoW / videoH;
 
             //默认宽边
             double adaptiveW = oW;//自适应宽
@@ -107,14 +105,12 @@ namespace Zalvetia.FFmpeg
             if (whrO >= 1)
             {
                 //较宽
-                double H = adaptiveW / whrO;
-                adaptiveH = (int)H;
+                adaptiveH = (int)(adaptiveW / whrO);
             }
             else
             {
                 //较长
-                double W = adaptiveH * whrO;
-                adaptiveW = (int)W;
+                adaptiveW = (int)(adaptiveH * whrO);
             }
 
 
