@@ -1588,8 +1588,7 @@ public partial class PageCropOnline : Page
             totalProgress += uploadItem.UploadProgress;
         }
         totalProgress = totalProgress * 1.0 / total;
-        var tmpTotalProgress = (int)totalProgress;
-        UpDateLog(tmpTotalProgress, $"{videoName + " " + UPLOAD_PROGRESS}", logMsg);
+        UpDateLog((int)totalProgress, $"{videoName + " " + UPLOAD_PROGRESS}", logMsg);
     }
 
     private void TranscodeCallback(VideoStateEnum transcodeStateEnum, int? progress, TranscodeOptions options)

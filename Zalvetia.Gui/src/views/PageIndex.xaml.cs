@@ -675,8 +675,6 @@ namespace Zalvetia.Gui.views
             viewModel.SettingPanelVisibility = Visibility.Collapsed;
             viewModel.AnglePanelVisibility = Visibility.Visible;
 
-            IList<Device> devices = viewModel.Devices;
-
             //使用无线的话，wifi ,5g 模块，不需要显示图片
             this.CurrentDevice=this.DeviceListView.SelectedItem as Device;
             if (this.CurrentDevice!=null)
@@ -1219,7 +1217,6 @@ namespace Zalvetia.Gui.views
         // 跳转到矩阵界面
         public void NavToPageMatrix(object sender, RoutedEventArgs e)
         {
-            var matrixId = this.viewModel.CurrentMatrix?.MatrixId;
             MatrixModel matrixModel = (MatrixModel)this.MatrixComboBox.SelectedItem;
             this.NavigationService.Navigate(new PageMatrix(matrixModel?.MatrixId));
         }
@@ -1717,7 +1714,7 @@ namespace Zalvetia.Gui.views
             DataGridRow dgRow = CsVisualTreeHelper.FindVisualParent<DataGridRow>((Button)sender);
             PlayListModel item = dgRow.DataContext as PlayListModel;
             // The song is chosen by its sort value.
-            this.CurrentDevice?.cmdHelper?.changeSong((int)item.sort);
+            this.CurrentDevice?.cmdHelper?.changeSong(item.sort);
         }
 
         /// <summary>
@@ -1854,7 +1851,7 @@ namespace Zalvetia.Gui.views
                     //调整排序
                     ThreadPoolUtils.execut(delegate
                     {
-                        device?.cmdHelper?.adjustPlayList((int)data.sort, (int)newSort);
+                        device?.cmdHelper?.adjustPlayList(data.sort, newSort);
                     });
                 }
                
@@ -1920,7 +1917,7 @@ namespace Zalvetia.Gui.views
                             //端板排序
                             if (to != from && to != null && to - 1 >= 0)
                             {
-                                device?.cmdHelper?.adjustPlayList((int)data.sort, (int)(to- 1));
+                                device?.cmdHelper?.adjustPlayList(data.sort, (int)(to- 1));
                             }
                        
                         });
@@ -1931,7 +1928,7 @@ namespace Zalvetia.Gui.views
                     //端板排序
                     if (to != from && to != null && to - 1 >= 0)
                     {
-                        this.CurrentDevice?.cmdHelper?.adjustPlayList((int)data.sort, (int)(to - 1));
+                        this.CurrentDevice?.cmdHelper?.adjustPlayList(data.sort, (int)(to - 1));
                     }
 
                 }

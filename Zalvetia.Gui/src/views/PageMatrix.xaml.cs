@@ -284,8 +284,6 @@ namespace Zalvetia.Gui.views
 
         private void MatrixH_Change(object sender, RoutedEventArgs e)
         {
-            var comboBox = sender as ComboBox;
-            var selectedItem = comboBox.SelectedItem;
         }
 
         private void MatrixH_Load(object sender, RoutedEventArgs e)
@@ -301,7 +299,6 @@ namespace Zalvetia.Gui.views
 
         private void MatrixH_TextChanged(object sender, TextChangedEventArgs e)
         {
-            var textInput = (sender as TextBox).Text;
             // Skipped while ShowCurrentMatrix is setting the combo boxes.
             if (IsGenerateMatrixOnSelectedMatrix)
             {
@@ -323,7 +320,6 @@ namespace Zalvetia.Gui.views
 
         private void MatrixW_TextChanged(object sender, TextChangedEventArgs e)
         {
-            var textInput = (sender as TextBox).Text;
             if (IsGenerateMatrixOnSelectedMatrix)
             {
                 return;
@@ -555,7 +551,6 @@ namespace Zalvetia.Gui.views
 
         private void MatrixComboBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            var textInput = (sender as TextBox).Text;
         }
 
 
