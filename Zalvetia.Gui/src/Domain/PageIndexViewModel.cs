@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Media;
 using Zalvetia.Core.connectivity;
+using Zalvetia.Core.constants;
 using Zalvetia.Core.entity;
 using Zalvetia.Gui.db;
 
@@ -102,7 +103,7 @@ public class PageIndexViewModel : ViewModelBase
         Angle = setting.angle;
         Light = setting.light;
         Vol = setting.vol;
-        RunSwitch = setting.runing == 1;
+        RunSwitch = setting.runing == DeviceConstants.DeviceRunning;
     }
 
     public void ClearData()

@@ -1,6 +1,7 @@
 using Castle.Core.Internal;
 using Cs.Common;
 using Zalvetia.Core.connectivity;
+using Zalvetia.Core.constants;
 using Zalvetia.Core.service;
 using Zalvetia.Core.services;
 using Zalvetia.FFmpeg;
@@ -113,7 +114,7 @@ namespace Zalvetia.Gui.views
             List<Device> devices = ConnectPool.getInstance().getDevices();
             // Devices with syncId -1 never count as the synced device, even if SyncGroup is also
             // -1.
-            Device syncDevice = devices?.FirstOrDefault(d => d.syncId == SyncGroup && d.syncId != -1);
+            Device syncDevice = devices?.FirstOrDefault(d => d.syncId == SyncGroup && d.syncId != DeviceConstants.DefaultSyncId);
             // A saved matrix takes precedence over a synced device. When either exists, the grid
             // size is fixed and the type and size boxes are disabled.
             if (viewModel.Matrix != null || syncDevice != null)

@@ -1,5 +1,6 @@
 using Castle.Core.Internal;
 using Zalvetia.Core.connectivity;
+using Zalvetia.Core.constants;
 using Zalvetia.Core.entity;
 using Zalvetia.Core.service;
 using Zalvetia.Core.services;
@@ -154,7 +155,7 @@ public partial class PageCropOnline : Page
     private void ShowMatrix()
     {
         List<Device>? devices = ConnectPool.getInstance().getDevices();
-        var matrixDevice = devices?.FirstOrDefault(d => d.syncId == SyncGroup && d.syncId != -1);
+        var matrixDevice = devices?.FirstOrDefault(d => d.syncId == SyncGroup && d.syncId != DeviceConstants.DefaultSyncId);
         // A stored matrix takes priority over a live device from the same sync group. A syncId of
         // -1 never matches. When either is found, all three modes get its device type and grid
         // size, and the option combos are locked.
@@ -1510,7 +1511,7 @@ public partial class PageCropOnline : Page
         {
             switch (downloadState)
             {
-                case 103:
+                case DeviceConstants.DownloadTimeout:
                     viewModel.AddReUploadModel(uploadModel);
                     ReleaseSemaphore();
                     UpdateProgress(uploadModel.VideoName, new LogMsgModel() { Message = $"{uploadModel.PositionH}-{uploadModel.PositionW} {uploadModel.VideoName} {UPLOADTIMEOUT_ERROR_MSG}", IsSuccess = false }, uploadModel.TotalCount);
@@ -1518,7 +1519,7 @@ public partial class PageCropOnline : Page
                     if (tmpTimeOut != null) tmpTimeOut.BorderSolidColorBrush = COLOR_RED;
 
                     break;
-                case 101:
+                case DeviceConstants.DownloadFail:
                     viewModel.AddReUploadModel(uploadModel);
                     ReleaseSemaphore();
                     UpdateProgress(uploadModel.VideoName, new LogMsgModel() { Message = $"{uploadModel.PositionH}-{uploadModel.PositionW} {uploadModel.VideoName} {UPLOAD_FAIL_MSG}", IsSuccess = false }, uploadModel.TotalCount);
@@ -1526,28 +1527,28 @@ public partial class PageCropOnline : Page
                     if (tmp101 != null) tmp101.BorderSolidColorBrush = COLOR_RED;
                     break;
 
-                case 100:
+                case DeviceConstants.DownloadSucess:
                     ReleaseSemaphore();
                     UpdateProgress(uploadModel.VideoName, new LogMsgModel() { Message = $"{uploadModel.PositionH}-{uploadModel.PositionW} {uploadModel.VideoName} {UPLOAD_SUCCESS_MSG}", IsSuccess = true }, uploadModel.TotalCount);
                     var tmp100 = viewModel.MatrixDeviceList.FirstOrDefault(d => d.PositionH == uploadModel.PositionH && d.PositionW == uploadModel.PositionW);
                     if (tmp100 != null) tmp100.BorderSolidColorBrush = COLOR_GREEN;
                     break;
 
-                case 102:
+                case DeviceConstants.DownloadExist:
                     ReleaseSemaphore();
                     UpdateProgress(uploadModel.VideoName, new LogMsgModel() { Message = $"{uploadModel.PositionH}-{uploadModel.PositionW} {uploadModel.VideoName} {UPLOAD_EXIST_MSG}", IsSuccess = true }, uploadModel.TotalCount);
                     var tmp102 = viewModel.MatrixDeviceList.FirstOrDefault(d => d.PositionH == uploadModel.PositionH && d.PositionW == uploadModel.PositionW);
                     if (tmp102 != null) tmp102.BorderSolidColorBrush = COLOR_GREEN;
                     break;
 
-                case 105:
+                case DeviceConstants.DownloadDeviceNotExistOrOffline:
                     viewModel.AddReUploadModel(uploadModel);
                     ReleaseSemaphore();
                     UpdateProgress(uploadModel.VideoName, new LogMsgModel() { Message = $"{uploadModel.PositionH}-{uploadModel.PositionW} {uploadModel.VideoName} {UPLOAD_FAIL_DEVICE_NOT_EXIST_OR_OFFLINE}", IsSuccess = false }, uploadModel.TotalCount);
                     var tmp = viewModel.MatrixDeviceList.FirstOrDefault(d => d.PositionH == uploadModel.PositionH && d.PositionW == uploadModel.PositionW);
                     if (tmp != null) tmp.BorderSolidColorBrush = COLOR_RED;
                     break;
-                case 106:
+                case DeviceConstants.DownloadDeviceOffline:
                     viewModel.AddReUploadModel(uploadModel);
                     ReleaseSemaphore();
                     UpdateProgress(uploadModel.VideoName, new LogMsgModel() { Message = $"{uploadModel.PositionH}-{uploadModel.PositionW} {uploadModel.VideoName} {UPLOAD_FAIL_DEVICE_OFFLINE}", IsSuccess = false }, uploadModel.TotalCount);

@@ -389,7 +389,7 @@ namespace Zalvetia.Gui.views
                 if (matrix == null)
                 {
                     //提示先创建矩阵
-                    List<Device> temp = devices.Where(device => device.master==0 && !device.IsSingleDevice).ToList();
+                    List<Device> temp = devices.Where(device => device.master==DeviceConstants.MasterId && !device.IsSingleDevice).ToList();
                     if (!temp.IsNullOrEmpty())
                     {
                         Device firstDevice = temp[0];
@@ -600,9 +600,9 @@ namespace Zalvetia.Gui.views
             viewModel?.SetPlayList(this.CurrentDevice.playList);
             // The page shows playing only when the song state is 1 and the setting reports running
             // as 1. A null setting shows paused.
-            if (this.CurrentDevice.CurrentPlaySongPlayState == 1)
+            if (this.CurrentDevice.CurrentPlaySongPlayState == DeviceConstants.PlaySongPlayStatePlaying)
             {
-                if (this.CurrentDevice.setting?.runing == 1)
+                if (this.CurrentDevice.setting?.runing == DeviceConstants.DeviceRunning)
                 {
                     //播放
                     this.viewModel.IsPlayingState = true;
@@ -628,9 +628,9 @@ namespace Zalvetia.Gui.views
                 viewModel?.SetSetting(this.CurrentDevice.setting);
             }
 
-            if (this.CurrentDevice.CurrentPlaySongPlayState == 1)
+            if (this.CurrentDevice.CurrentPlaySongPlayState == DeviceConstants.PlaySongPlayStatePlaying)
             {
-                if (this.CurrentDevice.setting?.runing == 1)
+                if (this.CurrentDevice.setting?.runing == DeviceConstants.DeviceRunning)
                 {   
                     //播放
                     this.viewModel.IsPlayingState = true;
@@ -1235,7 +1235,7 @@ namespace Zalvetia.Gui.views
             {
                 return;
             }
-            this.CurrentDevice?.cmdHelper?.setBreathingLight(this.CurrentDevice.setting.breath == 0 ? 1 : 0);
+            this.CurrentDevice?.cmdHelper?.setBreathingLight(this.CurrentDevice.setting.breath == DeviceConstants.BreathLightClose ? DeviceConstants.BreathLightOpen : DeviceConstants.BreathLightClose);
         }
 
         //自动启动
@@ -1552,10 +1552,10 @@ namespace Zalvetia.Gui.views
             SettingModel setting = this.CurrentDevice.setting;
             // Play mode cycles through 0 to 3. For example, 3 goes to 4 and wraps to 0, and a null
             // setting starts at 0.
-            int playMode = setting == null ? 0 : setting.playMode + 1;
-            if (playMode > 3)
+            int playMode = setting == null ? DeviceConstants.PlayModeLoop : setting.playMode + 1;
+            if (playMode > DeviceConstants.PlayModeSingle)
             {
-                playMode = 0;
+                playMode = DeviceConstants.PlayModeLoop;
             }
             CurrentDevice?.cmdHelper?.setPlayModel(playMode);
         }
@@ -1680,7 +1680,7 @@ namespace Zalvetia.Gui.views
                 return;
             }
             // The speed cannot be changed while the device is running.
-            if (this.CurrentDevice.setting.runing == 1)
+            if (this.CurrentDevice.setting.runing == DeviceConstants.DeviceRunning)
             {
                 DialogHelper.ShowInfo("string_msg_StopDeviceSetSpeed");
                 return;

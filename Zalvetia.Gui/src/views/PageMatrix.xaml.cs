@@ -495,7 +495,7 @@ namespace Zalvetia.Gui.views
                 SyncRadioBtnGroup_Rectangle.Visibility = Visibility.Visible;
                 // Wired 1 was stored from the Wireless radio (Tag "1"), so it checks
                 // WiredLess_Radio.
-                if (viewModel.CurrentMatrix.Wired == 1)
+                if (viewModel.CurrentMatrix.Wired == DeviceConstants.Wireless)
                 {
                     WiredLess_Radio.IsChecked = true;
                 }
@@ -1000,7 +1000,7 @@ namespace Zalvetia.Gui.views
                         if (settingDevice != null)
                         {
                             // For wired 0 only the position and grid size are compared.
-                            if(device.wired == 0)
+                            if(device.wired == DeviceConstants.Wired)
                             {
                                 if(device.PositionW != settingDevice.PositionW || device.PositionH != settingDevice.PositionH
                                     || device.gw != settingDevice.Gw || device.gh != settingDevice.Gh)
@@ -1018,7 +1018,7 @@ namespace Zalvetia.Gui.views
                                 }
                                 settingDevice.IsSettingPosition = false;
                             }
-                            else if (device.wired == 2)
+                            else if (device.wired == DeviceConstants.WiredUnknow)
                             {
                                 // With TryTime 0 and IsSetPosition true, the executor no longer
                                 // resends to or releases this cell.

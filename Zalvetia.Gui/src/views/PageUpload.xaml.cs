@@ -8,6 +8,7 @@ using System.Windows.Media.Imaging;
 using Castle.Core.Internal;
 using Cs.Common;
 using Zalvetia.Core.connectivity;
+using Zalvetia.Core.constants;
 using Zalvetia.Core.service;
 using Zalvetia.Core.services;
 using Zalvetia.FFmpeg;
@@ -254,40 +255,40 @@ namespace Zalvetia.Gui.views
         {
             switch (downloadState)
             {
-                case 103:
+                case DeviceConstants.DownloadTimeout:
                     _ReuploadModel = uploadModel;
                     viewModel.UploadState = viewModel.UploadFailure;
                     UpDateLog(progress: null, ProgressMessage: null,
                         logMsg: new LogMsgModel() { Message = viewModel.FileName + " " + UploadTimeOutMsg, IsSuccess = false });
                     UpdateUploadState(false);
                     break;
-                case 101:
+                case DeviceConstants.DownloadFail:
                     _ReuploadModel = uploadModel;
                     viewModel.UploadState = viewModel.UploadFailure;
                     UpDateLog(progress: null, ProgressMessage: null,
                         logMsg: new LogMsgModel() { Message = viewModel.FileName + " " + UploadFailMsg, IsSuccess = false });
                     UpdateUploadState(false);
                     break;
-                case 100:
+                case DeviceConstants.DownloadSucess:
                     viewModel.UploadState = viewModel.UploadSuccess;
                     UpDateLog(progress: 100, ProgressMessage: viewModel.FileName + " " + UploadSuccessMsg,
                         logMsg: new LogMsgModel() { Message = viewModel.FileName + " " + UploadSuccessMsg, IsSuccess = true });
                     UpdateUploadState(false);
                     break;
-                case 102:
+                case DeviceConstants.DownloadExist:
                     viewModel.UploadState = viewModel.UploadSuccess;
                     UpDateLog(progress: 100, ProgressMessage: null,
                         logMsg: new LogMsgModel() { Message = viewModel.FileName + " " + UploadExistMsg, IsSuccess = true });
                     UpdateUploadState(false);
                     break;
-                case 105:
+                case DeviceConstants.DownloadDeviceNotExistOrOffline:
                     _ReuploadModel = uploadModel;
                     viewModel.UploadState = viewModel.UploadFailure;
                     UpDateLog(progress: null, ProgressMessage: null,
                         logMsg: new LogMsgModel() { Message = viewModel.FileName + " " + UploadFailDeviceNotExistOrOffline, IsSuccess = false });
                     UpdateUploadState(false);
                     break;
-                case 106:
+                case DeviceConstants.DownloadDeviceOffline:
                     _ReuploadModel = uploadModel;
                     viewModel.UploadState = viewModel.UploadFailure;
                     UpDateLog(progress: null, ProgressMessage: null,
