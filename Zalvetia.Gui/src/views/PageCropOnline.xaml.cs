@@ -1515,45 +1515,45 @@ public partial class PageCropOnline : Page
                     viewModel.AddReUploadModel(uploadModel);
                     ReleaseSemaphore();
                     UpdateProgress(uploadModel.VideoName, new LogMsgModel() { Message = $"{uploadModel.PositionH}-{uploadModel.PositionW} {uploadModel.VideoName} {UPLOADTIMEOUT_ERROR_MSG}", IsSuccess = false }, uploadModel.TotalCount);
-                    var tmpTimeOut = viewModel.MatrixDeviceList.FirstOrDefault(d => d.PositionH == uploadModel.PositionH && d.PositionW == uploadModel.PositionW);
-                    if (tmpTimeOut != null) tmpTimeOut.BorderSolidColorBrush = COLOR_RED;
+                    var timeoutDevice = viewModel.MatrixDeviceList.FirstOrDefault(d => d.PositionH == uploadModel.PositionH && d.PositionW == uploadModel.PositionW);
+                    if (timeoutDevice != null) timeoutDevice.BorderSolidColorBrush = COLOR_RED;
 
                     break;
                 case DeviceConstants.DownloadFail:
                     viewModel.AddReUploadModel(uploadModel);
                     ReleaseSemaphore();
                     UpdateProgress(uploadModel.VideoName, new LogMsgModel() { Message = $"{uploadModel.PositionH}-{uploadModel.PositionW} {uploadModel.VideoName} {UPLOAD_FAIL_MSG}", IsSuccess = false }, uploadModel.TotalCount);
-                    var tmp101 = viewModel.MatrixDeviceList.FirstOrDefault(d => d.PositionH == uploadModel.PositionH && d.PositionW == uploadModel.PositionW);
-                    if (tmp101 != null) tmp101.BorderSolidColorBrush = COLOR_RED;
+                    var failedDevice = viewModel.MatrixDeviceList.FirstOrDefault(d => d.PositionH == uploadModel.PositionH && d.PositionW == uploadModel.PositionW);
+                    if (failedDevice != null) failedDevice.BorderSolidColorBrush = COLOR_RED;
                     break;
 
                 case DeviceConstants.DownloadSucess:
                     ReleaseSemaphore();
                     UpdateProgress(uploadModel.VideoName, new LogMsgModel() { Message = $"{uploadModel.PositionH}-{uploadModel.PositionW} {uploadModel.VideoName} {UPLOAD_SUCCESS_MSG}", IsSuccess = true }, uploadModel.TotalCount);
-                    var tmp100 = viewModel.MatrixDeviceList.FirstOrDefault(d => d.PositionH == uploadModel.PositionH && d.PositionW == uploadModel.PositionW);
-                    if (tmp100 != null) tmp100.BorderSolidColorBrush = COLOR_GREEN;
+                    var succeededDevice = viewModel.MatrixDeviceList.FirstOrDefault(d => d.PositionH == uploadModel.PositionH && d.PositionW == uploadModel.PositionW);
+                    if (succeededDevice != null) succeededDevice.BorderSolidColorBrush = COLOR_GREEN;
                     break;
 
                 case DeviceConstants.DownloadExist:
                     ReleaseSemaphore();
                     UpdateProgress(uploadModel.VideoName, new LogMsgModel() { Message = $"{uploadModel.PositionH}-{uploadModel.PositionW} {uploadModel.VideoName} {UPLOAD_EXIST_MSG}", IsSuccess = true }, uploadModel.TotalCount);
-                    var tmp102 = viewModel.MatrixDeviceList.FirstOrDefault(d => d.PositionH == uploadModel.PositionH && d.PositionW == uploadModel.PositionW);
-                    if (tmp102 != null) tmp102.BorderSolidColorBrush = COLOR_GREEN;
+                    var existingDevice = viewModel.MatrixDeviceList.FirstOrDefault(d => d.PositionH == uploadModel.PositionH && d.PositionW == uploadModel.PositionW);
+                    if (existingDevice != null) existingDevice.BorderSolidColorBrush = COLOR_GREEN;
                     break;
 
                 case DeviceConstants.DownloadDeviceNotExistOrOffline:
                     viewModel.AddReUploadModel(uploadModel);
                     ReleaseSemaphore();
                     UpdateProgress(uploadModel.VideoName, new LogMsgModel() { Message = $"{uploadModel.PositionH}-{uploadModel.PositionW} {uploadModel.VideoName} {UPLOAD_FAIL_DEVICE_NOT_EXIST_OR_OFFLINE}", IsSuccess = false }, uploadModel.TotalCount);
-                    var tmp = viewModel.MatrixDeviceList.FirstOrDefault(d => d.PositionH == uploadModel.PositionH && d.PositionW == uploadModel.PositionW);
-                    if (tmp != null) tmp.BorderSolidColorBrush = COLOR_RED;
+                    var missingDevice = viewModel.MatrixDeviceList.FirstOrDefault(d => d.PositionH == uploadModel.PositionH && d.PositionW == uploadModel.PositionW);
+                    if (missingDevice != null) missingDevice.BorderSolidColorBrush = COLOR_RED;
                     break;
                 case DeviceConstants.DownloadDeviceOffline:
                     viewModel.AddReUploadModel(uploadModel);
                     ReleaseSemaphore();
                     UpdateProgress(uploadModel.VideoName, new LogMsgModel() { Message = $"{uploadModel.PositionH}-{uploadModel.PositionW} {uploadModel.VideoName} {UPLOAD_FAIL_DEVICE_OFFLINE}", IsSuccess = false }, uploadModel.TotalCount);
-                    var tmp1 = viewModel.MatrixDeviceList.FirstOrDefault(d => d.PositionH == uploadModel.PositionH && d.PositionW == uploadModel.PositionW);
-                    if (tmp1 != null) tmp1.BorderSolidColorBrush = COLOR_RED;
+                    var offlineDevice = viewModel.MatrixDeviceList.FirstOrDefault(d => d.PositionH == uploadModel.PositionH && d.PositionW == uploadModel.PositionW);
+                    if (offlineDevice != null) offlineDevice.BorderSolidColorBrush = COLOR_RED;
                     break;
                 default:
                     UpdateProgress(uploadModel.VideoName, null, uploadModel.TotalCount);
